@@ -1,0 +1,227 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System;
+using System.IO;
+using System.Net.Sockets;
+using System.Net;
+using System.Threading;
+using System.Diagnostics;
+
+namespace Net
+{
+    public class NetSocket
+    {
+        private Socket socket;
+        private Thread threadrecv;
+        private volatile bool isstop;
+        private volatile bool isconnect = false;
+        //For RecvMsg
+        private byte[] buffer = new byte[NetEnv.MSG_RECV_LEN];
+        private volatile Queue<MsgPack> msgqueue = new Queue<MsgPack>();
+        //SocketErrorCount
+        private int socketErrCount = 0;
+
+        public bool Connect(string host, short port)
+        {
+            Utils.Output.Log("Net Connect:", host, port);
+            socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.IP);
+            // Only SocketException is caught below, so a parse failure here propagates to the
+            // caller.
+            IPAddress address = IPAddress.Parse(host);
+            IPEndPoint endPoint = new IPEndPoint(address, port);
+            try
+            {
+                socket.Connect(endPoint);
+                isstop = false;
+                return true;
+            }
+            catch (SocketException ex)
+            {
+                Utils.Output.Error("socket connect error !!! host:" + host + " port:" + port + "code:" + ex.ErrorCode.ToString());
+                Close();
+                return false;
+            }
+        }
+
+        private void SetSocketOpt()
+        {
+        }
+
+        private void ShowDisconnect(int code)
+        {
+            Utils.Output.Log("Show NetSocket OnDisconnect Code:", code);
+            LuaHelp.CallMethod("gamemgr", "OnDisConnect", new object[] { 0, code });
+        }
+
+        public void Close()
+        {
+            if (socket == null) return;
+            Utils.Output.Log("Net Close");
+            try
+            {
+                socket.Close();
+            }
+            catch (SocketException ex)
+            {
+                Utils.Output.Error("close socket error code:", ex.ErrorCode);
+            }
+            isstop = true;
+            // Clearing the socket turns later send and receive calls into no-ops until Connect
+            // runs again.
+            socket = null;
+
+        }
+
+        public void SendMsg(ref MsgPack msg)
+        {
+            if (socket == null) return;
+            if (msg.msgid < NetEnv.MSG_SEND_MINID || msg.msgid > NetEnv.MSG_SEND_MAXID)
+            {
+                Utils.Output.Error("error send msg id : " + msg.msgid);
+                return;
+            }
+            if (msg.msglen > NetEnv.MSG_SEND_LEN)
+            {
+                Utils.Output.Error("error send msg maxlen : " + msg.msglen);
+                return;
+            }
+            msg.Msg2Stream();
+            Utils.Output.Log("send msgid --->" + msg.msgid.ToString() + " len: " + msg.msglen.ToString());
+            try
+            {
+                socket.Send(msg.GetByteList(), (int)msg.msglen, SocketFlags.None);
+                socketErrCount = 0;
+            }
+            catch (SocketException ex)
+            {
+                Utils.Output.Error("SocketException SendMsg ErrorCode:", ex.ErrorCode);
+                // The script layer is told of the disconnect before the socket is dropped.
+                ShowDisconnect(ex.ErrorCode);
+                Close();
+            }
+        }
+
+        public void HandleRecvMsg()
+        {
+            if (socket == null) return;
+            if (socket.Available <= 0 || !socket.Connected) return;
+            // Oversized pending data is left unread. The fourth such poll in a row disconnects,
+            // and a successful receive or send resets the count.
+            if (socket.Available > buffer.Length)
+            {
+                socketErrCount++;
+                if (socketErrCount > 3)
+                {
+                    ShowDisconnect(-1);
+                    Close();
+                }
+                Utils.Output.Error("socket available size:", socket.Available);
+                return;
+            }
+
+            int recvLen = 0;
+            try
+            {
+                Array.Clear(buffer, 0, buffer.Length);
+                recvLen = socket.Receive(buffer, socket.Available, SocketFlags.None);
+                // A zero-byte receive means the peer closed the connection.
+                if (recvLen == 0)
+                {
+                    Utils.Output.Error("Socket Disconect Recvlen == 0");
+                    ShowDisconnect(0);
+                    Close();
+                    return;
+                }
+            }
+            catch (SocketException ex)
+            {
+                Utils.Output.Error("SocketException RecvMsg ErrorCode:", ex.ErrorCode);
+                ShowDisconnect(ex.ErrorCode);
+                Close();
+                return;
+            }
+            if (recvLen <= 0) return;
+
+            socketErrCount = 0;
+            long leftSize = recvLen;
+            int offset = 0;
+            while (leftSize >= NetEnv.MSG_HEAD_LEN)
+            {
+                // The header fields read here take 4 + 2 + 4 + 4 = 14 bytes. The offset arithmetic
+                // below assumes MSG_HEAD_LEN equals that, so that offset - MSG_HEAD_LEN is the
+                // start of this frame.
+                uint msgLen = BitConverter.ToUInt32(buffer, offset);
+                offset += 4;
+                ushort msgId = BitConverter.ToUInt16(buffer, offset);
+                offset += 2;
+                int reserved1 = BitConverter.ToInt32(buffer, offset);
+                offset += 4;
+                int reserved2 = BitConverter.ToInt32(buffer, offset);
+                offset += 4;
+                // msgLen counts the header too. A bad length or id ends parsing, so later frames
+                // in this read are dropped, while frames already dispatched stay handled.
+                if (msgLen < NetEnv.MSG_HEAD_LEN || msgLen > NetEnv.MSG_RECV_LEN || msgLen > leftSize)
+                {
+                    Utils.Output.Error("error recv msg len : " + msgLen);
+                    return;
+                }
+                if (msgId < NetEnv.MSG_RECV_MINID || msgId > NetEnv.MSG_RECV_MAXID)
+                {
+                    Utils.Output.Error("error recv msg id : " + msgId);
+                    return;
+                }
+                MsgPack msg = new MsgPack();
+                msg.Stream2Msg(buffer, offset - NetEnv.MSG_HEAD_LEN, msgLen, msgId);
+                leftSize -= msgLen;
+                // Skip past the body so the next pass starts on the next frame. For frames of 20
+                // and 30 bytes in a 50-byte read, this gives offset 20 and leftSize 30.
+                offset += (int)msgLen - NetEnv.MSG_HEAD_LEN;
+                Utils.Output.Log("recv msgid <---" + msg.msgid.ToString() + " length: " + msg.msglen.ToString());
+
+                // Times the script dispatch plus the login screen handling, and logs it when it
+                // takes 50 ms or more.
+                Stopwatch watch = new Stopwatch();
+                watch.Start();
+                LuaHelp.CallMethod("gamemgr", "lua_msg_recv", new object[] { msg.msgid, msg });
+                // The login scene is destroyed only after the script layer has handled the
+                // message.
+                if (msg.msgid == MSGID.MSG_LG2CL_LOGINFINISH)
+                {
+                    GameObject loginScene = GameObject.Find("LoginScene");
+                    GameObject.Destroy(loginScene);
+                }
+                else if (msg.msgid == MSGID.MSG_LN2CL_LOGINFAIL)
+                {
+                    LoginViewMgr.HidenWait();
+                }
+                else if (msg.msgid == MSGID.MSG_LN2CL_REGISTERFAIL)
+                {
+                    LoginViewMgr.HidenWait();
+                }
+                watch.Stop();
+                TimeSpan cost = watch.Elapsed;
+                if (cost.TotalMilliseconds >= 50d)
+                {
+                    Utils.Output.Log("MSG COST HIGH : msgid:" + msg.msgid.ToString() + " ms:" + cost.TotalMilliseconds.ToString());
+                }
+            }
+            // A trailing partial frame is only logged. Its bytes are lost because the buffer is
+            // cleared on the next read.
+            if (leftSize != 0)
+            {
+                Utils.Output.Error("error recv msg leftsize:", leftSize);
+            }
+        }
+
+        public void DoFixUpdate()
+        {
+            // Receiving is polled from the fixed update, so script and UI calls run on that
+            // thread.
+            HandleRecvMsg();
+        }
+
+        public void DoUpdate()
+        {
+        }
+    }
+}
