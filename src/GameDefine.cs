@@ -21,10 +21,23 @@ public enum Platform{
 	Joy = 0,
 	Cn = 1,
 	Tw = 2,
+	Haima,
+	Mi,
+	Official,
+}
+
+/// <summary>
+/// 登录界面要执行的平台操作; Login 在最前, 首次启动即登录。
+/// </summary>
+public enum PlatformOperate{
+	Login = 0,
+	ReConnect,
+	SwitchAccount,
+	LogOut,
 }
 
 public class GameDefine {
-	public const string WebUrl		= "http://203.0.113.10:80/dragonball/hotfix/";
+	public static string WebUrl		= "http://203.0.113.10:80/dragonball/hotfix/";
 
     public static string AppName = "dragonball";
 

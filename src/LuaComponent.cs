@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// Like LuaBehaviour, but it publishes no globals. Each Lua call gets the GameObject as its first
 /// argument, and only 2D trigger events are forwarded.
 /// </summary>
-public class LuaComponent : MonoBehaviour
+public partial class LuaComponent : MonoBehaviour
 {
     /// <summary>
     /// Static and shared by all LuaComponents, so the Awake of any instance sets it.
@@ -38,11 +38,13 @@ public class LuaComponent : MonoBehaviour
     public void OnTriggerExit2D(Collider2D other)
     {
         CallMethod("OnTriggerExit2D", gameObject, other);
+        DiscoverExit2D(other);
     }
 
     public void OnTriggerEnter2D(Collider2D other)
     {
         CallMethod("OnTriggerEnter2D", gameObject, other);
+        DiscoverEnter2D(other);
     }
 
     protected void OnDestroy()

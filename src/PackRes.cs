@@ -523,7 +523,7 @@ public class PackRes : MonoBehaviour
         string run_ver_file = runPath + CLIENT_VERSION_NAME;
 
         string random = DateTime.Now.ToString("yyyymmddhhmmss");
-        string url = "http://203.0.113.10:80/dragonball/hotfix/";
+        string url = GameDefine.WebUrl;
         string url_ver_file = url + CLIENT_VERSION_NAME + "?v=" + random;
         string url_res_list = url + RES_LIST_NAME + "?v=" + random;
         Output.Log("url_ver_file:", url_ver_file);

@@ -104,7 +104,8 @@ namespace Net
         public void HandleRecvMsg()
         {
             if (socket == null) return;
-            if (socket.Available <= 0 || !socket.Connected) return;
+            // A closed peer leaves nothing available but reads as ready, and Receive then gives 0.
+            if (!socket.Connected || (socket.Available <= 0 && !socket.Poll(0, SelectMode.SelectRead))) return;
             // Oversized pending data is left unread. The fourth such poll in a row disconnects,
             // and a successful receive or send resets the count.
             if (socket.Available > buffer.Length)
