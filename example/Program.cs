@@ -39,13 +39,16 @@ public static class Program
 
     static string FindDataPath()
     {
-        for (string dir = Directory.GetCurrentDirectory(); dir != null; dir = Path.GetDirectoryName(dir))
+        foreach (string start in new string[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
         {
-            if (File.Exists(Path.Combine(dir, "src", "GameApp.cs")))
+            for (string dir = start; dir != null; dir = Path.GetDirectoryName(dir))
             {
-                return Path.Combine(dir, "src");
+                if (File.Exists(Path.Combine(dir, "src", "GameApp.cs")))
+                {
+                    return Path.Combine(dir, "src");
+                }
             }
         }
-        throw new DirectoryNotFoundException("src/ (the Assets folder) not found above the working directory");
+        throw new DirectoryNotFoundException("src/ (the Assets folder) not found");
     }
 }

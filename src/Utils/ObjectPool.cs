@@ -109,6 +109,10 @@ namespace Utils
                         element = new Element<T>(new T());
                         element.Next = temp;
                         element.Pre = temp.Pre;
+                        if (temp.Pre != null)
+                        {
+                            temp.Pre.Next = element;
+                        }
                         temp.Pre = element;
                     }
                     else

@@ -60,6 +60,15 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
+            // Forgotten objects read as destroyed (== null), so a static cache of one is looked up again.
+            foreach (GameObject go in allObjects)
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components)
+                {
+                    c.destroyed = true;
+                }
+            }
             allObjects.Clear();
             coroutines.Clear();
             pendingDestroys.Clear();
@@ -192,7 +201,23 @@ namespace UnityEngine
             while (co.stack.Count > 0)
             {
                 IEnumerator top = co.stack.Peek();
-                if (!top.MoveNext())
+                bool more;
+                try
+                {
+                    more = top.MoveNext();
+                }
+                catch (Exception e)
+                {
+                    // As in Unity: the exception is logged and the coroutine ends.
+                    Debug.LogError(e);
+                    co.done = true;
+                    if (ThrowExceptions)
+                    {
+                        throw;
+                    }
+                    return;
+                }
+                if (!more)
                 {
                     co.stack.Pop();
                     continue;

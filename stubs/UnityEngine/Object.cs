@@ -411,6 +411,8 @@ namespace UnityEngine
         {
             Dictionary<object, object> map = new Dictionary<object, object>();
             GameObject copy = CloneTree(this, map);
+            // As in Unity, the copy's root is named "<name>(Clone)".
+            copy.name = name + "(Clone)";
             foreach (KeyValuePair<object, object> pair in map)
             {
                 if (pair.Key is Component && !(pair.Key is Transform))
