@@ -19,7 +19,7 @@ public class JoySDKCallback : MonoBehaviour
     }
 
     /// <summary>
-    /// Creates the callback object once; it survives scene loads.
+    /// Creates the callback object once (it survives scene loads) and starts the SDK.
     /// </summary>
     public static JoySDKCallback InitCallback()
     {
@@ -28,6 +28,8 @@ public class JoySDKCallback : MonoBehaviour
             GameObject callback = new GameObject(CALLBACK_NAME);
             DontDestroyOnLoad(callback);
             _instance = callback.AddComponent<JoySDKCallback>();
+            // The Java side learns here which object its answers go to.
+            JoySDKInterface.Instance.Init();
         }
         return _instance;
     }

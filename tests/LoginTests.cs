@@ -156,6 +156,12 @@ function Rec() local s = table.concat(rec, ';'); rec = {}; return s end";
         JoySDKCallback.InitCallback().gameObject.SendMessage("OnLoginSuc", "{\"isSuc\":false}");
         Assert.Equal("err 0 登录失败", Rec());
         Assert.False(Child(view, "waitingIcon").activeSelf);
+
+        // Escape with no SDK exit flow quits the application.
+        Input.keyUp = KeyCode.Escape;
+        TestHost.Frames(1);
+        Input.keyUp = KeyCode.None;
+        Assert.True(Application.isQuitRequested);
     }
 
     [Fact]
