@@ -9,7 +9,6 @@ public class UIRoot : MonoBehaviour
 
 public class UIPanel : MonoBehaviour
 {
-    public float alpha = 1f;
 }
 
 public class UICamera : MonoBehaviour
@@ -52,13 +51,10 @@ public class UIGrid : MonoBehaviour
 
 public class UITweener : MonoBehaviour
 {
-    public float duration = 1f;
 }
 
 public class TweenPosition : UITweener
 {
-    public Vector3 from;
-    public Vector3 to;
 }
 
 public class UIEventListener : MonoBehaviour

@@ -169,7 +169,6 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public bool loop;
-        public bool mute;
         bool playing;
         bool paused;
         float startTime;

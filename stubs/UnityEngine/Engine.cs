@@ -24,7 +24,8 @@ namespace UnityEngine
         public static void Frame(float deltaTime)
         {
             Time.Advance(deltaTime);
-            foreach (MonoBehaviour b in ActiveBehaviours())
+            List<MonoBehaviour> behaviours = ActiveBehaviours();
+            foreach (MonoBehaviour b in behaviours)
             {
                 if (!b.started && b.awoken && b.isActiveAndEnabled)
                 {
@@ -32,7 +33,7 @@ namespace UnityEngine
                     Invoke(b, "Start", null);
                 }
             }
-            Broadcast("Update");
+            Broadcast(behaviours, "Update");
             foreach (Coroutine co in coroutines.ToArray())
             {
                 if (!co.done && co.owner != null && co.owner.gameObject.activeInHierarchy && Ready(co.waitFor))
@@ -41,9 +42,9 @@ namespace UnityEngine
                 }
             }
             coroutines.RemoveAll(co => co.done || co.owner == null);
-            Broadcast("LateUpdate");
-            Broadcast("OnGUI");
-            Broadcast("FixedUpdate");
+            Broadcast(behaviours, "LateUpdate");
+            Broadcast(behaviours, "OnGUI");
+            Broadcast(behaviours, "FixedUpdate");
             EndOfFrame();
         }
 
@@ -52,7 +53,7 @@ namespace UnityEngine
         /// </summary>
         public static void Quit()
         {
-            Broadcast("OnApplicationQuit");
+            Broadcast(ActiveBehaviours(), "OnApplicationQuit");
         }
 
         /// <summary>
@@ -79,9 +80,11 @@ namespace UnityEngine
             SceneManagement.SceneManager.activeSceneName = string.Empty;
         }
 
-        static void Broadcast(string message)
+        // Behaviours deactivated, disabled or destroyed earlier in the frame are skipped; those
+        // added during it have not started and wait for the next frame.
+        static void Broadcast(List<MonoBehaviour> behaviours, string message)
         {
-            foreach (MonoBehaviour b in ActiveBehaviours())
+            foreach (MonoBehaviour b in behaviours)
             {
                 if (b.started && b.isActiveAndEnabled && !b.destroyed)
                 {
@@ -155,18 +158,10 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
+                // As in Unity: an exception thrown by a message is logged and the frame goes on.
                 Debug.LogError(e.InnerException);
-                if (ThrowExceptions)
-                {
-                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                }
             }
         }
-
-        /// <summary>
-        /// Unity logs an exception thrown by a message and goes on; a test may set this to see it.
-        /// </summary>
-        public static bool ThrowExceptions = false;
 
         static MethodInfo FindMethod(Type type, string name)
         {
@@ -211,10 +206,6 @@ namespace UnityEngine
                     // As in Unity: the exception is logged and the coroutine ends.
                     Debug.LogError(e);
                     co.done = true;
-                    if (ThrowExceptions)
-                    {
-                        throw;
-                    }
                     return;
                 }
                 if (!more)

@@ -94,11 +94,6 @@ namespace UnityEngine
             Engine.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            Engine.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject;
@@ -124,10 +119,6 @@ namespace UnityEngine
                 if (!go.activeInHierarchy)
                 {
                     continue;
-                }
-                if (type.IsInstanceOfType(go))
-                {
-                    return go;
                 }
                 Component c = go.GetComponent(type);
                 if (c != null)
@@ -158,8 +149,6 @@ namespace UnityEngine
             get { return owner.name; }
             set { owner.name = value; }
         }
-
-        public string tag { get; set; }
 
         public T GetComponent<T>()
         {
@@ -223,21 +212,6 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine co in Engine.coroutines)
-            {
-                if (co.owner == this)
-                {
-                    co.done = true;
-                }
-            }
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 
     public sealed class GameObject : Object
@@ -249,7 +223,6 @@ namespace UnityEngine
         Transform trans;
 
         public int layer;
-        public string tag = "Untagged";
 
         public GameObject() : this("New Game Object")
         {
@@ -436,7 +409,6 @@ namespace UnityEngine
             map[src] = copy;
             map[src.trans] = copy.trans;
             copy.layer = src.layer;
-            copy.tag = src.tag;
             copy.activeSelfFlag = src.activeSelfFlag;
             copy.trans.localPosition = src.trans.localPosition;
             copy.trans.localScale = src.trans.localScale;

@@ -99,14 +99,11 @@ namespace UnityEngine
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public static class Screen
     {
         public static int sleepTimeout { get; set; }
-        public static int width { get { return 1280; } }
-        public static int height { get { return 720; } }
     }
 
     public static class Debug
@@ -163,23 +160,10 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { Values[key] = value.ToString(); }
         public static void SetString(string key, string value) { Values[key] = value; }
 
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            string v;
-            int i;
-            return Values.TryGetValue(key, out v) && int.TryParse(v, out i) ? i : defaultValue;
-        }
-
         public static string GetString(string key, string defaultValue = "")
         {
             string v;
             return Values.TryGetValue(key, out v) ? v : defaultValue;
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
         }
 
         public static void Save()
@@ -205,7 +189,7 @@ namespace UnityEngine
     /// <summary>
     /// Fetches an http(s) URL with HttpClient, or a file:// URL or plain path from disk.
     /// </summary>
-    public class WWW : IDisposable
+    public class WWW
     {
         static HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         System.Threading.Tasks.Task task;
@@ -255,10 +239,6 @@ namespace UnityEngine
         public string text
         {
             get { return bytes == null ? string.Empty : Encoding.UTF8.GetString(bytes); }
-        }
-
-        public void Dispose()
-        {
         }
     }
 
@@ -342,22 +322,15 @@ namespace UnityEngine
     /// <summary>
     /// The SDKs' Java side is not here: every call answers its type's default (false, null, 0).
     /// </summary>
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
-        public string className { get; private set; }
-
         public AndroidJavaObject(string className, params object[] args)
         {
-            this.className = className;
         }
 
-        public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) { return default(T); }
         public void CallStatic(string methodName, params object[] args) { }
         public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
-        public T Get<T>(string fieldName) { return default(T); }
         public T GetStatic<T>(string fieldName) { return default(T); }
-        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

@@ -61,12 +61,6 @@ namespace UnityEngine
             set { localEuler = new Vector3(Wrap(value.x), Wrap(value.y), Wrap(value.z)); }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return localEulerAngles; }
-            set { localEulerAngles = value; }
-        }
-
         static float Wrap(float angle)
         {
             angle %= 360f;
@@ -78,19 +72,9 @@ namespace UnityEngine
             localPosition += translation;
         }
 
-        public void Translate(float x, float y, float z)
-        {
-            Translate(new Vector3(x, y, z));
-        }
-
         public Matrix4x4 worldToLocalMatrix
         {
             get { return Matrix4x4.Translate(position * -1f); }
-        }
-
-        public Matrix4x4 localToWorldMatrix
-        {
-            get { return Matrix4x4.Translate(position); }
         }
 
         public int childCount
