@@ -6,7 +6,6 @@ public partial class LuaComponent : MonoBehaviour
     //碰撞检测,添加碰撞体，返回碰撞体操作对象
     //如果碰撞检测的UI位置不对，是被隐藏了或者被其他UI界面覆盖住了。
 
-    // The touched object's LuaCollider.onDiscover hears of both 2D trigger messages.
     void DiscoverExit2D(Collider2D collision)
     {
         LuaCollider coll = collision.GetComponent<LuaCollider>();

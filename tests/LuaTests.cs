@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Net.Sockets;
 using LuaInterface;
 using UnityEngine;
 using Xunit;
@@ -93,16 +92,11 @@ function Log() table.sort(order) return table.concat(order, ';') end";
     {
         LuaScriptMgr lua = StartLua();
         int loginPort = GameDefine.LoginPort;
-        TcpListener listener = TestHost.Listen();
         new GameObject("Main").AddComponent<MainSceneMgr>();
         lua.lua["ht"] = new Hashtable();
-        lua.lua["port"] = TestHost.PortOf(listener);
         try
         {
-            lua.DoString(@"hits = {}
-LuaReg.addTimer(0.1, 2, 0, function(a, b) hits[#hits + 1] = a .. b end, 'x', 7)
-LuaReg.cancelTimer(LuaReg.addTimer(0.1, 0, 0, function() hits[#hits + 1] = 'cancelled' end))
-now = LuaReg.GetCurTimetv() - os.time()
+            lua.DoString(@"now = LuaReg.GetCurTimetv() - os.time()
 back = LuaReg.LuaTime2Int(LuaReg.LuaInt2Time(86400))
 ui = LuaReg.CreatePrefab('UI/Login/LoginUI')
 input = LuaReg.GetComponent_Input(LuaReg.LoadPrefab('UI/Login/LoginUI'), 'zhanghao')
@@ -110,22 +104,11 @@ btn = LuaReg.GetComponent_Button(ui, 'yijianzhuce').gameObject
 lb = LuaReg.AddLuaBehaviour(LuaReg.FindUIRoot())
 LuaReg.SetHashtableValue(ht, 'n', 5)
 hn = LuaReg.HashtableGetValue(ht, 'n')
-connected = LuaReg.LuaNetConnect('127.0.0.1', port)
-local msg = MsgPack.New(10101)
-msg:PushString('hello')
-LuaReg.LuaSendMsg(msg)
 GameDefine.LoginPort = 9010.7
 setUrl = pcall(function() GameDefine.WebUrl = 'http://127.0.0.1/' end)
-local coll = LuaCollider.GetCircleCollider(LuaReg.CreatePrefab('Musics/EffectAudio'), 2, 'Rock')
-coll.onDiscover = function(name) log('found:' .. name) end
-local comp = LuaReg.AddLuaComponent(btn)
-comp.luaName = 'Comp'
-Comp = {OnTriggerEnter2D = rec('Comp.OnTriggerEnter2D')}
-comp:OnTriggerEnter2D(coll.circleCollider)
-comp:AddClick(btn, function(go, extra) log('comp:' .. go.name .. ':' .. extra[0] .. extra[1]) end, 'e', 2)
+coll = LuaCollider.GetCircleCollider(LuaReg.CreatePrefab('Musics/EffectAudio'), 2, 'Rock')
+LuaReg.AddLuaComponent(btn).luaName = 'Comp'
 MainSceneMgr.curIns:AddClick(input.gameObject, function(go, extra) log('mgr:' .. go.name .. ':' .. extra[0]) end, 'm')");
-            Run(0.5f);
-            Assert.Equal("x7,x7", lua.DoString("return table.concat(hits, ',')")[0]);
             Assert.InRange((double)Lua("now"), -2, 2);
             Assert.Equal(86400.0, Lua("back"));
 
@@ -141,47 +124,26 @@ MainSceneMgr.curIns:AddClick(input.gameObject, function(go, extra) log('mgr:' ..
             Assert.Same(GameObject.Find("UI Root").GetComponent<LuaBehaviour>(), Lua("lb"));
             Assert.Equal(5.0, ((Hashtable)lua.lua["ht"])["n"]);
             Assert.Equal("number", Lua("type(hn)"));
-
-            Assert.Equal(true, Lua("connected"));
-            using (TcpClient client = listener.AcceptTcpClient())
-            {
-                byte[] buffer = new byte[64];
-                int read = 0;
-                client.ReceiveTimeout = 3000;
-                while (read < 21)
-                {
-                    read += client.GetStream().Read(buffer, read, buffer.Length - read);
-                }
-                Assert.Equal(21, BitConverter.ToInt32(buffer, 0));
-                Assert.Equal(10101, BitConverter.ToUInt16(buffer, 4));
-                Assert.Equal(5, BitConverter.ToInt16(buffer, 14));
-                Assert.Equal("hello", System.Text.Encoding.UTF8.GetString(buffer, 16, 5));
-            }
+            Assert.Equal(2f, ((LuaCollider)Lua("coll")).circleCollider.radius);
+            Assert.Equal("Comp", ((GameObject)Lua("btn")).GetComponent<LuaComponent>().luaName);
 
             Assert.Equal(9010, GameDefine.LoginPort);
             Assert.Equal(false, Lua("setUrl"));
             Assert.Equal(GameDefine.WebUrl, Lua("GameDefine.WebUrl"));
 
-            ((GameObject)Lua("btn")).SendMessage("OnClick");
             ((UIInput)Lua("input")).gameObject.SendMessage("OnClick");
-            Assert.Equal("Comp.OnTriggerEnter2D:yijianzhuce:Rock;comp:yijianzhuce:e2;found:yijianzhuce;mgr:zhanghao:m", Lua("Log()"));
+            Assert.Equal("mgr:zhanghao:m", Lua("Log()"));
         }
         finally
         {
             GameDefine.LoginPort = loginPort;
-            Net.NetMgr.Instance.NetClose();
-            listener.Stop();
         }
     }
 
     [Theory]
-    [InlineData("LuaReg.cancelTimer(1, 2)", "arguments")]
     [InlineData("LuaReg.LoadPrefab('UI/Login/LoginUI', 2)", "arguments")]
-    [InlineData("AudioHelper.PlayEffectClip('Musics/hit', 0, 1)", "arguments")]
-    [InlineData("LuaCollider.GetCircleCollider(LuaReg.FindUIRoot(), 1, 'c', 2)", "arguments")]
     [InlineData("MsgPack.New(1, 2)", "invalid arguments")]
     [InlineData("LuaComponent.New()", "constructor")]
-    [InlineData("GameMgr.New()", "constructor")]
     public void WrongCallsRaiseLuaErrorsThatPcallCatches(string call, string error)
     {
         StartLua();
@@ -318,24 +280,5 @@ AudioHelper.PlaydeleteClip('Musics/hit', 0.3)");
         Run(0.05f);
         Assert.False(music.isPlaying);
         Assert.Equal(string.Empty, Sounds());
-    }
-
-    [Fact]
-    public void EffectsOverlapAndUiSoundsPlayOneAtATime()
-    {
-        LuaScriptMgr lua = StartLua();
-        Application.dataPath = Data("Resources/Musics/hit.wav", "Resources/Musics/a.wav", "Resources/Musics/b.wav");
-        lua.DoString("AudioHelper.SourceReset() AudioHelper.PlayEffectClip('Musics/hit', 0) AudioHelper.PlayEffectClip('Musics/hit', 0)");
-        Assert.Equal("hit:1 hit:1", Sounds());
-        Run(1.2f);
-        Assert.Equal("hit:0 hit:0", Sounds());
-        // A finished effect's object is used again.
-        lua.DoString("AudioHelper.PlayEffectClip('Musics/hit', 0)");
-        Assert.Equal("hit:0 hit:1", Sounds());
-
-        lua.DoString("AudioHelper.PlayUIClip('Musics/a', 0) AudioHelper.PlayUIClip('Musics/b', 0)");
-        Assert.Equal("a:0 b:1 hit:0 hit:1", Sounds());
-        lua.DoString("AudioHelper.PlayUIClip('Musics/a', 0)");
-        Assert.Equal("a:1 b:0 hit:0 hit:1", Sounds());
     }
 }

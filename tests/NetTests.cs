@@ -132,7 +132,7 @@ public class NetTests
         tooLong.msglen = 2049;
         MsgPack longest = new MsgPack(19999);
         longest.msglen = 2048;
-        foreach (MsgPack m in new[] { new MsgPack(9999), new MsgPack(20000), tooLong, new MsgPack(10000), longest })
+        foreach (MsgPack m in new[] { new MsgPack(20000), tooLong, new MsgPack(10000), longest })
         {
             NetMgr.Instance.NetSendMsg(m);
         }

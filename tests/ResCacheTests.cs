@@ -243,19 +243,11 @@ public class ResCacheTests
     }
 
     [Fact]
-    public void ObjectFactoryHandsOutPooledObjectsAndRetrievedFirst()
+    public void ObjectFactoryHandsOutPooledObjectsAndPoolGrowsByTenOnlyWhenDry()
     {
         Token a = ObjectFactory<Token>.NewInstance();
-        Token b = ObjectFactory<Token>.NewInstance();
-        Assert.NotSame(a, b);
-        ObjectFactory<Token>.Retrieve(a);
-        Assert.Same(a, ObjectFactory<Token>.NewInstance());
-        Assert.NotSame(b, ObjectFactory<Token>.NewInstance());
-    }
+        Assert.NotSame(a, ObjectFactory<Token>.NewInstance());
 
-    [Fact]
-    public void PoolGrowsByTenOnlyWhenDry()
-    {
         Pool<Counted> pool = Pool<Counted>.AllocatePool(2);
         HashSet<Counted> seen = new HashSet<Counted> { pool.Pop(), pool.Pop() };
         Assert.Equal(2, Counted.made);

@@ -41,6 +41,7 @@ public class StartTests
         string ip = GameDefine.LoginIP;
         int port = GameDefine.LoginPort;
         bool hotfix = GameDefine.DebugHotFix;
+        Platform platform = GameDefine.PlatformValue;
         try
         {
             CmdHelper.Apply(new string[] { "host", "-LoginIP", "127.0.0.2", "-Unknown", "-LoginPort", "9100", "-DebugHotFix", "false", "-PlatformValue", "Mi" });
@@ -54,6 +55,7 @@ public class StartTests
             GameDefine.LoginIP = ip;
             GameDefine.LoginPort = port;
             GameDefine.DebugHotFix = hotfix;
+            GameDefine.PlatformValue = platform;
         }
     }
 }

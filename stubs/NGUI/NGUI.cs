@@ -1,6 +1,6 @@
 // Stand-in for the NGUI user-interface library: the widgets the client looks up, holding the
-// values it sets and reads. Nothing is drawn. NGUI's UICamera sends OnClick/OnPress to the object
-// under the pointer; here a host or test sends them with GameObject.SendMessage.
+// values it sets and reads. Nothing is drawn. NGUI's UICamera sends OnClick to the object
+// under the pointer; here a host or test sends it with GameObject.SendMessage.
 using UnityEngine;
 
 public class UIRoot : MonoBehaviour
@@ -70,14 +70,6 @@ public class UIEventListener : MonoBehaviour
         if (onClick != null)
         {
             onClick(gameObject);
-        }
-    }
-
-    void OnPress(bool isPressed)
-    {
-        if (onPress != null)
-        {
-            onPress(gameObject, isPressed);
         }
     }
 

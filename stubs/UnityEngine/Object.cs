@@ -155,21 +155,6 @@ namespace UnityEngine
             return owner.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return owner.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return owner.GetComponents<T>();
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            return owner.GetComponentsInChildren<T>(includeInactive);
-        }
-
         public void SendMessage(string methodName, object value = null)
         {
             owner.SendMessage(methodName, value);

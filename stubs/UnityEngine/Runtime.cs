@@ -109,7 +109,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
-        public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
     }
 
@@ -194,7 +193,7 @@ namespace UnityEngine
         static HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         System.Threading.Tasks.Task task;
 
-        public string url { get; private set; }
+        string url;
         public byte[] bytes { get; private set; }
         public string error { get; private set; }
 

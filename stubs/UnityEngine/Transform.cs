@@ -26,7 +26,7 @@ namespace UnityEngine
             get { return parentTrans == null ? this : parentTrans.root; }
         }
 
-        public void SetParent(Transform p, bool worldPositionStays = true)
+        void SetParent(Transform p, bool worldPositionStays)
         {
             Vector3 world = position;
             SetParentLocal(p);
