@@ -1,11 +1,13 @@
 // The start: does the engine's part and no more. It points Application.dataPath at src/ (the
 // Assets folder), creates the objects that GameApp looks up, as the start scene would hold them,
-// drives the frames and quits.
-// dotnet run --project example -- [--frames N] [-DebugHotFix false] [-LoginIP 127.0.0.1 ...]
+// and those that the Logo and Login scenes would hold once GameApp loads one; it drives the
+// frames, sends a tap (--click NAME) as the engine's input would, and quits.
+// dotnet run --project example -- [--frames N] [--click NAME] [-DebugHotFix false] [-LoginIP 127.0.0.1 ...]
 using System;
 using System.IO;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public static class Program
 {
@@ -17,6 +19,8 @@ public static class Program
         {
             frames = int.Parse(args[at + 1]);
         }
+        at = Array.IndexOf(args, "--click");
+        string click = at >= 0 && at + 1 < args.Length ? args[at + 1] : null;
 
         Application.dataPath = FindDataPath();
 
@@ -28,13 +32,91 @@ public static class Program
         new GameObject("AudioSource").AddComponent<AudioSource>();
         new GameObject("GameApp").AddComponent<GameApp>();
 
+        string scene = SceneManager.activeScene;
         for (int i = 0; i < frames && !Application.isQuitRequested; i++)
         {
             Engine.Frame(1f / 60f);
+            // The load has taken effect at the end of the frame: the old scene's objects are gone.
+            if (scene != SceneManager.activeScene)
+            {
+                scene = SceneManager.activeScene;
+                if (scene == GameDefine.SCENE_LOGO || scene == GameDefine.SCENE_LOGIN)
+                {
+                    LoginScene();
+                }
+            }
+            if (click != null)
+            {
+                // NGUI sends a tap's OnClick to the widget under the pointer, below UI Root.
+                GameObject target = Find(GameObject.Find("UI Root").transform, click);
+                if (target != null)
+                {
+                    target.SendMessage("OnClick");
+                    click = null;
+                }
+            }
             Thread.Sleep(10);
         }
+        Screen(GameObject.Find("UI Root").transform, string.Empty);
         Engine.Quit();
         return 0;
+    }
+
+    /// <summary>
+    /// What the Logo and Login scenes hold: the loading bar (LoginSceneMgr), which opens the login
+    /// view (LoginViewMgr) at RES_STEP_COMPLETE. NetSocket removes "LoginScene" once logged in.
+    /// </summary>
+    static void LoginScene()
+    {
+        GameObject root = new GameObject("LoginScene");
+        GameObject loginLua = new GameObject("LoginLua");
+        loginLua.SetActive(false);
+        loginLua.transform.parent = root.transform;
+        loginLua.AddComponent<LoginViewMgr>();
+        GameObject bar = new GameObject("LoginSceneMgr");
+        bar.transform.parent = root.transform;
+        bar.AddComponent<LoginSceneMgr>().loginLua = loginLua;
+    }
+
+    /// <summary>
+    /// Nothing is drawn here: the active objects below UI Root, with their components, are what a
+    /// screen would show.
+    /// </summary>
+    static void Screen(Transform t, string indent)
+    {
+        string components = string.Empty;
+        foreach (Component c in t.gameObject.GetComponents<Component>())
+        {
+            if (!(c is Transform))
+            {
+                components += (components.Length == 0 ? ": " : ", ") + c.GetType().Name;
+                components += c is UISlider ? " " + ((UISlider)c).value : c is UILabel ? " " + ((UILabel)c).text : string.Empty;
+            }
+        }
+        Console.WriteLine(indent + t.name + components);
+        foreach (Transform child in t)
+        {
+            if (child.gameObject.activeSelf)
+            {
+                Screen(child, indent + "  ");
+            }
+        }
+    }
+
+    static GameObject Find(Transform parent, string name)
+    {
+        foreach (Transform child in parent)
+        {
+            if (child.gameObject.activeInHierarchy)
+            {
+                GameObject found = child.name == name ? child.gameObject : Find(child, name);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+        }
+        return null;
     }
 
     static string FindDataPath()
