@@ -28,7 +28,8 @@ public static class Program
         GameObject camera = new GameObject("Main Camera");
         camera.AddComponent<Camera>();
         camera.transform.parent = cameraRoot.transform;
-        new GameObject("UI Root").AddComponent<UIRoot>();
+        GameObject uiRoot = new GameObject("UI Root");
+        uiRoot.AddComponent<UIRoot>();
         new GameObject("AudioSource").AddComponent<AudioSource>();
         new GameObject("GameApp").AddComponent<GameApp>();
 
@@ -48,16 +49,18 @@ public static class Program
             if (click != null)
             {
                 // NGUI sends a tap's OnClick to the widget under the pointer, below UI Root.
-                GameObject target = Find(GameObject.Find("UI Root").transform, click);
-                if (target != null)
+                foreach (Transform t in uiRoot.GetComponentsInChildren<Transform>())
                 {
-                    target.SendMessage("OnClick");
-                    click = null;
+                    if (click != null && t.name == click && t.gameObject.activeInHierarchy)
+                    {
+                        t.SendMessage("OnClick");
+                        click = null;
+                    }
                 }
             }
             Thread.Sleep(10);
         }
-        Screen(GameObject.Find("UI Root").transform, string.Empty);
+        Screen(uiRoot.transform, string.Empty);
         Engine.Quit();
         return 0;
     }
@@ -101,22 +104,6 @@ public static class Program
                 Screen(child, indent + "  ");
             }
         }
-    }
-
-    static GameObject Find(Transform parent, string name)
-    {
-        foreach (Transform child in parent)
-        {
-            if (child.gameObject.activeInHierarchy)
-            {
-                GameObject found = child.name == name ? child.gameObject : Find(child, name);
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-        }
-        return null;
     }
 
     static string FindDataPath()
