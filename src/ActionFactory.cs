@@ -78,7 +78,8 @@ public class ActionFactory
 
     /// <summary>
     /// Degrees to direction. Exactly 0, 90, 180 and -90 give unit axes. Other angles give x of ±1
-    /// and y from the tangent: 45 gives (1, 1, 0), 135 gives (-1, 1, 0), -135 gives (-1, -1, 0).
+    /// and y from the tangent: 45 gives (1, 1, 0), 135 gives (-1, 1, 0), -45 gives (1, -1, 0),
+    /// -135 gives (-1, -1, 0).
     /// These vectors are not normalised, so MoveTween covers about 1.41 × speed per second at 45.
     /// </summary>
     public static Vector3 Vector(float angle)
@@ -126,7 +127,7 @@ public class ActionFactory
                 angle = 180 - Mathf.Abs(angle);
             }
 
-            return new Vector3(bodyX, bodyY * Mathf.Tan(Mathf.Deg2Rad * angle), 0);
+            return new Vector3(bodyX, bodyY * Mathf.Tan(Mathf.Deg2Rad * Mathf.Abs(angle)), 0);
         }
     }
 

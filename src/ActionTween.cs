@@ -50,13 +50,23 @@ public class ActionTween : MonoBehaviour
         {
             this.actionStack = new Stack<ISceneAction>();
         }
-        // Pushed back to front so the first argument is popped and played first. An empty array
-        // makes Pop throw.
+        // Pushed back to front under the actions still waiting, so a sequence added while another
+        // plays follows it. With none playing the first argument is popped and played first; an
+        // empty array then makes Pop throw.
+        ISceneAction[] waiting = this.actionStack.ToArray();
+        this.actionStack.Clear();
         for (int i = actionStack.Length; i > 0; i--)
         {
             this.actionStack.Push(actionStack[i - 1]);
         }
-        stackAction = this.actionStack.Pop();
+        for (int i = waiting.Length; i > 0; i--)
+        {
+            this.actionStack.Push(waiting[i - 1]);
+        }
+        if (stackAction == null)
+        {
+            stackAction = this.actionStack.Pop();
+        }
     }
 
     public void ActionList(List<ISceneAction> actionList, AnimationHandler handler)

@@ -87,9 +87,9 @@ public class GameMgr : MonoBehaviour
             return;
         }
 
-        // Keyed by GameObject name, so two clickable objects with the same name throw on Add; only
-        // one handler per name can be tracked.
-        lua_functions.Add(go.name, luafunc);
+        // Keyed by GameObject name, so only one handler per name can be tracked; a name added
+        // again keeps the newer function.
+        lua_functions[go.name] = luafunc;
         UIEventListener.Get(go).onClick = delegate(GameObject o)
         {
             // The Lua function receives the clicked object and the extra args packed as one array.
@@ -105,11 +105,11 @@ public class GameMgr : MonoBehaviour
         }
 
         LuaFunction luafunc = null;
-        // Removal only disposes the stored Lua function; the NGUI onClick delegate stays assigned
-        // to the object.
+        // Removal clears the NGUI onClick delegate and disposes the stored Lua function.
         if (lua_functions.TryGetValue(go.name, out luafunc))
         {
             lua_functions.Remove(go.name);
+            UIEventListener.Get(go).onClick = null;
             luafunc.Dispose();
             luafunc = null;
         }

@@ -301,12 +301,10 @@ public class HMSdk : MonoBehaviour
      */
     void onCheckUpdateFailed(string result)
     {
-        // Three fields are required here, not two.
         List<string> strCList = SplitWithString(result, "$|.");
 
         string error = strCList[0];
         string errorMsg = strCList[1];
-        string extra = strCList[2];
         message = "检查更新失败！errorCode：" + error + ",errorMsg：" + errorMsg;
     }
 

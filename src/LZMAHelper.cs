@@ -31,8 +31,8 @@ public class LZMAHelper
     {
         Decoder decoder = new Decoder();
 
-        FileStream inStream = new FileStream(inpath, FileMode.Open);
-        FileStream outStream = new FileStream(outpath, FileMode.Create);
+        using FileStream inStream = new FileStream(inpath, FileMode.Open);
+        using FileStream outStream = new FileStream(outpath, FileMode.Create);
 
         // The 5 bytes match the LZMA properties written by WriteCoderProperties, and the 8-byte
         // length follows them.

@@ -58,7 +58,8 @@ public class LoginSceneMgr : MonoBehaviour
                 break;
 
             case RES_STEP.RES_STEP_LOADLUA:
-                maxPercent = 1f;
+                // Short of 1, so only completion opens the login view.
+                maxPercent = 0.99f;
                 progressTypeTxt.text = "脚本配置加载中";
                 break;
 

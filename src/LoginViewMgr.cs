@@ -168,7 +168,7 @@ public class LoginViewMgr : MonoBehaviour
     /// </summary>
     string GetRandAccount()
     {
-        int sec = (int)Mathf.Floor((float)(DateTime.Now.Subtract(DateTime.Parse("1970-1-1")).TotalMilliseconds / 1000));
+        int sec = (int)Math.Floor(DateTime.UtcNow.Subtract(DateTime.Parse("1970-1-1")).TotalMilliseconds / 1000);
         int rand = UnityEngine.Random.Range(10, 99);
 
         string account = sec.ToString("X") + rand.ToString("X");
@@ -198,6 +198,7 @@ public class LoginViewMgr : MonoBehaviour
                     //设备特征信息
                     string product = jc.GetStatic<string>("PRODUCT");
                     string product_model = jc.GetStatic<string>("MODEL");
+                    jc.Dispose();
                     string processorType = UnityEngine.SystemInfo.processorType;
                     int count = UnityEngine.SystemInfo.processorCount;
                     int processorFrequency = UnityEngine.SystemInfo.processorFrequency;

@@ -91,6 +91,7 @@ public class LuaBehaviour : MonoBehaviour
     protected void OnDestroy()
     {
         CallMethod("OnDestroy");
+        ClearClick();
     }
 
     protected object[] CallMethod(string func, params object[] args)
@@ -111,12 +112,15 @@ public class LuaBehaviour : MonoBehaviour
             return;
         }
 
-        // Keyed by button name, and Dictionary.Add throws if that name is already registered.
-        lua_functions.Add(go.name, luafunc);
+        // Keyed by button name; a name added again keeps the newer function.
+        lua_functions[go.name] = luafunc;
 
         // Replaces any existing onClick. The Lua function receives the button followed by the
         // extra args.
-        UIEventListener.Get(go).onClick = delegate(GameObject o) { luafunc.Call(go, args); };
+        object[] callArgs = new object[args.Length + 1];
+        callArgs[0] = go;
+        args.CopyTo(callArgs, 1);
+        UIEventListener.Get(go).onClick = delegate(GameObject o) { luafunc.Call(callArgs); };
     }
 
     public void RemoveClick(GameObject go)
@@ -131,6 +135,7 @@ public class LuaBehaviour : MonoBehaviour
         if (lua_functions.TryGetValue(go.name, out func))
         {
             lua_functions.Remove(go.name);
+            UIEventListener.Get(go).onClick = null;
             func.Dispose();
             func = null;
         }

@@ -36,7 +36,7 @@ public class LuaCollider : MonoBehaviour
         luacoll.boxCollider = obj.AddComponent<BoxCollider2D>();
         luacoll.boxCollider.isTrigger = true;
         luacoll.boxCollider.offset = offset;
-        luacoll.boxCollider.size = new Vector2(rect.x, rect.y);
+        luacoll.boxCollider.size = new Vector2(rect.width, rect.height);
         luacoll.gameObject.name = name;
         luacoll.gameObject.layer = LayerMask.NameToLayer("Collider");
         return luacoll;

@@ -38,7 +38,6 @@ public partial class LuaComponent : MonoBehaviour
     public void OnTriggerExit2D(Collider2D other)
     {
         CallMethod("OnTriggerExit2D", gameObject, other);
-        DiscoverExit2D(other);
     }
 
     public void OnTriggerEnter2D(Collider2D other)
@@ -50,6 +49,7 @@ public partial class LuaComponent : MonoBehaviour
     protected void OnDestroy()
     {
         CallMethod("OnDestroy", gameObject);
+        ClearClick();
     }
 
     protected object[] CallMethod(string func, params object[] args)
@@ -77,10 +77,13 @@ public partial class LuaComponent : MonoBehaviour
             return;
         }
 
-        // Add throws on a repeated button name, as in LuaBehaviour.
-        lua_functions.Add(go.name, luafunc);
+        // A repeated button name keeps the newer function, as in LuaBehaviour.
+        lua_functions[go.name] = luafunc;
 
-        UIEventListener.Get(go).onClick = delegate(GameObject o) { luafunc.Call(go, args); };
+        object[] callArgs = new object[args.Length + 1];
+        callArgs[0] = go;
+        args.CopyTo(callArgs, 1);
+        UIEventListener.Get(go).onClick = delegate(GameObject o) { luafunc.Call(callArgs); };
     }
 
     public void RemoveClick(GameObject go)
@@ -95,6 +98,7 @@ public partial class LuaComponent : MonoBehaviour
         if (lua_functions.TryGetValue(go.name, out func))
         {
             lua_functions.Remove(go.name);
+            UIEventListener.Get(go).onClick = null;
             func.Dispose();
             func = null;
         }

@@ -244,7 +244,7 @@ public class LuaReg {
 	}
 
 	public static Collider2D AddComponent_Collider2D(GameObject go) {
-		return go.AddComponent<Collider2D>();
+		return go.AddComponent<BoxCollider2D>();
 	}
 	
 	public static BoxCollider2D AddComponent_BoxCollider2D(GameObject go) {

@@ -24,6 +24,11 @@ public class ObjCache
     /// </summary>
     int AudioTimeId;
 
+    /// <summary>
+    /// 定时器回调, ClearList 之后再次使用时重新启动.
+    /// </summary>
+    System.Action hideSilent;
+
     //音效播放列表
     private Dictionary<string, List<object>> childPool = new Dictionary<string, List<object>>();
 
@@ -60,7 +65,7 @@ public class ObjCache
         {
             // The timer hides each cached object whose AudioSource is not playing, which frees it
             // for reuse in GetLongObj. Every cached object must carry an AudioSource.
-            AudioTimeId = Timer.Instance.AddTimer(0.1f, 0, 0, () =>
+            AudioTimeId = Timer.Instance.AddTimer(0.1f, 0, 0, hideSilent = () =>
             {
                 if (childPool.Count > 0)
                 {
@@ -98,6 +103,10 @@ public class ObjCache
 
     public GameObject GetLongObj(string path, float volume)
     {
+        if (AudioTimeId == 0)
+        {
+            AudioTimeId = Timer.Instance.AddTimer(0.1f, 0, 0, hideSilent);
+        }
         bool flag = false;
         // This reuses the first hidden object for the path. A new clone is made only when all of
         // them are active.
@@ -190,8 +199,7 @@ public class ObjCache
 
     public void ClearList()
     {
-        // The timer is started only in the constructor, so after this nothing hides silent objects
-        // again.
+        // GetLongObj starts the timer again when the cache is used after this.
         if (AudioTimeId != 0)
         {
             Timer.Instance.CancelTimer(AudioTimeId);

@@ -60,8 +60,8 @@ public class PackRes : MonoBehaviour
         {
             File.Delete(rpath);
         }
-        System.IO.FileStream fs = new System.IO.FileStream(rpath, System.IO.FileMode.Create);
-        StreamWriter sWriter = new StreamWriter(fs);
+        using System.IO.FileStream fs = new System.IO.FileStream(rpath, System.IO.FileMode.Create);
+        using StreamWriter sWriter = new StreamWriter(fs);
 
         WriteDirFiles(sWriter, Application.dataPath + "/StreamingAssets/AssetBundle");
         copyDirRes(sWriter, "Lua");
@@ -196,13 +196,13 @@ public class PackRes : MonoBehaviour
 
     public int VerionStr2Int(string version)
     {
+        // Each part takes three digits, so 1.10.0 (1010000) is above 1.9.0 (1009000).
         string[] hao = version.Split('.');
-        string hheaderstr = string.Empty;
+        int hint = 0;
         for (int i = 0; i < hao.Length; i++)
         {
-            hheaderstr = hheaderstr + hao[i];
+            hint = hint * 1000 + int.Parse(hao[i]);
         }
-        int hint = int.Parse(hheaderstr);
         return hint;
     }
 
@@ -534,7 +534,7 @@ public class PackRes : MonoBehaviour
         yield return www;
         if (www.error != null)
         {
-            OnUpdateFailed(www.error);
+            OnUpdateFailed(www.error, handle);
             yield break;
         }
         string web_ver = System.Text.Encoding.Default.GetString(www.bytes);
@@ -552,7 +552,7 @@ public class PackRes : MonoBehaviour
         yield return www;
         if (www.error != null)
         {
-            OnUpdateFailed(www.error);
+            OnUpdateFailed(www.error, handle);
             yield break;
         }
         if (File.Exists(run_res_list))
@@ -602,7 +602,7 @@ public class PackRes : MonoBehaviour
                 yield return www;
                 if (www.error != null)
                 {
-                    OnUpdateFailed(www.error);
+                    OnUpdateFailed(www.error, handle);
                     yield break;
                 }
                 File.WriteAllBytes(fullpath, www.bytes);
@@ -661,10 +661,12 @@ public class PackRes : MonoBehaviour
         Output.Log(" ---------------end CheckLoadAssetBundle  ------------------ ");
     }
 
-    private void OnUpdateFailed(string file)
+    // The start goes on with the resources already in the run folder.
+    private void OnUpdateFailed(string file, OnPackageResHandle handle)
     {
         string message = "更新失败!>" + file;
         Output.Error(message);
+        OnUpdateEnd(handle);
     }
 
     //遍历目录及其子目录

@@ -19,7 +19,7 @@ public class SineTween : SceneAction
         this.direction = direction;
         this.palstance = palstance;
         this.amplitude = amplitude;
-        basePosY = target.transform.position.y;
+        basePosY = target.transform.localPosition.y;
     }
 
     public override void PlayAction()

@@ -88,8 +88,9 @@ function Rec() local s = table.concat(rec, ';'); rec = {}; return s end";
         GameObject ui = LoginView();
         UIInput account = Child(ui, "zhanghao").GetComponent<UIInput>();
         GameObject wait = Child(ui, "waitingIcon");
-        // No saved account: hex seconds since 1970 then hex 10..98.
+        // No saved account: hex seconds since 1970 (UTC, to the second) then hex 10..98.
         Assert.Matches("^[0-9A-F]{9,10}$", account.value);
+        Assert.InRange(System.Convert.ToInt64(account.value.Substring(0, 8), 16), System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 2, System.DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
         // An empty account gets LOGINFAIL, which hides the wait and keeps the login scene.
         account.value = string.Empty;
@@ -183,6 +184,9 @@ function Rec() local s = table.concat(rec, ';'); rec = {}; return s end";
 
             uiRoot.SendMessage("onLoginFailed", "1$|.cancelled");
             Assert.False(wait.activeSelf);
+            // The update check's failure carries error and errorMsg.
+            uiRoot.SendMessage("onCheckUpdateFailed", "2$|.no network");
+            Assert.Contains("no network", (string)typeof(HMSdk).GetField("message", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(uiRoot.GetComponent<HMSdk>()));
 
             // With the login view up, a logout signs in again; once it is gone, the game resets.
             GameDefine.OperateValue = PlatformOperate.SwitchAccount;

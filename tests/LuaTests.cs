@@ -107,6 +107,7 @@ hn = LuaReg.HashtableGetValue(ht, 'n')
 GameDefine.LoginPort = 9010.7
 setUrl = pcall(function() GameDefine.WebUrl = 'http://127.0.0.1/' end)
 coll = LuaCollider.GetCircleCollider(LuaReg.CreatePrefab('Musics/EffectAudio'), 2, 'Rock')
+area = LuaReg.AddComponent_Collider2D(LuaReg.CreatePrefab('Musics/EffectAudio'))
 LuaReg.AddLuaComponent(btn).luaName = 'Comp'
 MainSceneMgr.curIns:AddClick(input.gameObject, function(go, extra) log('mgr:' .. go.name .. ':' .. extra[0]) end, 'm')");
             Assert.InRange((double)Lua("now"), -2, 2);
@@ -125,6 +126,7 @@ MainSceneMgr.curIns:AddClick(input.gameObject, function(go, extra) log('mgr:' ..
             Assert.Equal(5.0, ((Hashtable)lua.lua["ht"])["n"]);
             Assert.Equal("number", Lua("type(hn)"));
             Assert.Equal(2f, ((LuaCollider)Lua("coll")).circleCollider.radius);
+            Assert.NotNull(((Collider2D)Lua("area")).GetComponent<Collider2D>());
             Assert.Equal("Comp", ((GameObject)Lua("btn")).GetComponent<LuaComponent>().luaName);
 
             Assert.Equal(9010, GameDefine.LoginPort);
@@ -133,6 +135,9 @@ MainSceneMgr.curIns:AddClick(input.gameObject, function(go, extra) log('mgr:' ..
 
             ((UIInput)Lua("input")).gameObject.SendMessage("OnClick");
             Assert.Equal("mgr:zhanghao:m", Lua("Log()"));
+            // Added again under its name, then removed: the button is left without a handler.
+            lua.DoString("MainSceneMgr.curIns:AddClick(input.gameObject, function() end) MainSceneMgr.curIns:RemoveClick(input.gameObject)");
+            Assert.Null(UIEventListener.Get(((UIInput)Lua("input")).gameObject).onClick);
         }
         finally
         {
@@ -168,7 +173,7 @@ for _, t in ipairs({'LoadingScene', 'MainSceneMgr', 'BattleSceneMgr'}) do
   end
 end
 function Found(name) found = (found or 0) + 1; log('found:' .. name) end
-function Clicked(go, extra) log('click:' .. go.name .. ':' .. extra[0]) end");
+function Clicked(go, a, b) log('click:' .. go.name .. ':' .. a .. (b or '')) end");
         GameObject hero = new GameObject("Hero");
         LuaBehaviour behaviour = hero.AddComponent<LuaBehaviour>();
         GameObject enemy = new GameObject("Enemy");
@@ -190,18 +195,26 @@ function Clicked(go, extra) log('click:' .. go.name .. ':' .. extra[0]) end");
         rock.onDiscover = (LuaFunction)lua.lua["Found"];
         enemy.SendMessage("OnTriggerEnter2D", rock.circleCollider);
         enemy.SendMessage("OnTriggerExit2D", rock.circleCollider);
-        Assert.Equal(2.0, Lua("found"));
+        // Leaving the trigger does not discover again.
+        Assert.Equal(1.0, Lua("found"));
 
-        // Clicks arrive as NGUI's OnClick message; RemoveClick and ClearClick free the button's
-        // entry, so it can be added again (AddClick throws on a name it holds).
+        // Clicks arrive as NGUI's OnClick message, the extra args after the button; a name added
+        // again keeps the newer function, and RemoveClick takes the handler off the button.
         GameObject button = new GameObject("Button");
         behaviour.AddClick(button, (LuaFunction)lua.lua["Clicked"], "a");
         button.SendMessage("OnClick");
-        behaviour.RemoveClick(button);
         behaviour.AddClick(button, (LuaFunction)lua.lua["Clicked"], "b");
-        behaviour.ClearClick();
-        behaviour.AddClick(button, (LuaFunction)lua.lua["Clicked"], "c");
+        behaviour.AddClick(button, (LuaFunction)lua.lua["Clicked"], "c", "d");
         button.SendMessage("OnClick");
+        behaviour.RemoveClick(button);
+        Assert.Null(UIEventListener.Get(button).onClick);
+        LuaComponent comp = enemy.GetComponent<LuaComponent>();
+        GameObject icon = new GameObject("Icon");
+        comp.AddClick(icon, (LuaFunction)lua.lua["Clicked"], "e");
+        comp.AddClick(icon, (LuaFunction)lua.lua["Clicked"], "f", "g");
+        icon.SendMessage("OnClick");
+        comp.RemoveClick(icon);
+        Assert.Null(UIEventListener.Get(icon).onClick);
 
         UnityEngine.Object.Destroy(hero);
         UnityEngine.Object.Destroy(enemy);
@@ -215,7 +228,7 @@ function Clicked(go, extra) log('click:' .. go.name .. ':' .. extra[0]) end");
             "Hero.Awake:Hero:Hero:Hero", "Hero.FixedUpdate", "Hero.OnDestroy", "Hero.OnGUI", "Hero.OnTriggerEnter:Wall", "Hero.OnTriggerExit:Wall", "Hero.Start", "Hero.Update",
             "LoadingScene.Start:Loading:Loading", "LoadingScene.Update:Loading:Loading",
             "MainSceneMgr.Awake:Main:Main", "MainSceneMgr.OnDestroy:Main:Main", "MainSceneMgr.Start:Main:Main", "MainSceneMgr.Update:Main:Main",
-            "click:Button:a", "click:Button:c", "found:Enemy",
+            "click:Button:a", "click:Button:cd", "click:Icon:fg", "found:Enemy",
         };
         Array.Sort(expected, StringComparer.Ordinal);
         Assert.Equal(string.Join(";", expected), Lua("Log()"));

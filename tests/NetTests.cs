@@ -39,6 +39,13 @@ public class NetTests
         Assert.Equal(2.25, recv.GetDouble());
         Assert.Equal("账号abc", recv.GetString());
         Assert.Equal(string.Empty, recv.GetString());
+
+        // A read instance used again takes the next message from its start.
+        MsgPack next = new MsgPack(MSGID.MSG_CL2LN_LOGINACCOUNT);
+        next.PushInt8(9);
+        next.Msg2Stream();
+        recv.Stream2Msg(next.GetByteList(), 0, next.msglen, next.msgid);
+        Assert.Equal(9, recv.GetInt8());
     }
 
     /// <summary>
@@ -108,12 +115,35 @@ public class NetTests
         Assert.Equal(MSGID.MSG_CL2LN_LOGINACCOUNT, System.BitConverter.ToUInt16(got, 4));
         Assert.Equal("hi", System.Text.Encoding.UTF8.GetString(got, 16, 2));
 
-        // Two frames in one read both reach Lua, in order; then the peer closes.
+        // Two frames in one read both reach Lua, in order.
         List<string> seen = new List<string>();
         peer.Send(Join(Frame(20001, "a"), Frame(20002, "b")));
         Assert.Equal("recv 20001 a;recv 20002 b", RecUntil(seen, 2));
+
+        // Frames split across reads, after the body's start and inside the header, are joined.
+        seen.Clear();
+        byte[] d = Frame(20004, "dddd"), e = Frame(20005, "e");
+        peer.Send(Join(Frame(20003, "c"), d.Take(17).ToArray()));
+        Assert.Equal("recv 20003 c", RecUntil(seen, 1));
+        peer.Send(Join(d.Skip(17).ToArray(), e.Take(10).ToArray()));
+        Assert.Equal("recv 20003 c;recv 20004 dddd", RecUntil(seen, 2));
+        peer.Send(e.Skip(10).ToArray());
+        Assert.Equal("recv 20003 c;recv 20004 dddd;recv 20005 e", RecUntil(seen, 3));
+
+        // The peer closes.
         peer.Close();
-        Assert.Equal("recv 20001 a;recv 20002 b;disc 0 0", RecUntil(seen, 3));
+        Assert.Equal("recv 20003 c;recv 20004 dddd;recv 20005 e;disc 0 0", RecUntil(seen, 4));
+
+        // Pending data past the buffer is left unread; the fourth poll in a row disconnects.
+        peer = Connect(listener);
+        peer.Send(new byte[5000]);
+        System.Threading.Thread.Sleep(200);
+        for (int i = 0; i < 4; i++)
+        {
+            Assert.Null(Record.Exception(() => NetMgr.Instance.DoFixUpdate()));
+        }
+        Assert.Equal("disc 0 -1", LoginTests.Rec());
+        peer.Close();
         listener.Stop();
     }
 

@@ -114,6 +114,8 @@ public class ResCacheTests
         Assert.Same(hero, Load(path));
         // The bundle's asset went to the first path that asked for it.
         Assert.Null(Load("Other/HERO" + id));
+        // Loaded by the bundle's file path, the asset is the one named after the file.
+        Assert.NotNull(ResMgr.Instance.AssetBundleLoad<GameObject>(bundle).GetComponent<Animator>());
     }
 
     [Fact]
@@ -178,6 +180,11 @@ public class ResCacheTests
         GameObject fresh = cache.GetObj("x");
         Tick(0.2f);
         Assert.True(fresh.activeSelf);
+        // Used again in Long mode, the cache hides silent objects once more.
+        cache.playMode = SoundPlayMode.Long;
+        GameObject again = cache.GetObj("z");
+        Tick(0.2f);
+        Assert.False(again.activeSelf);
     }
 
     class ItemConfig : CConfig
@@ -194,7 +201,7 @@ public class ResCacheTests
     public void ConfigParsesEachRowInOrderAndReadsFields()
     {
         Setup("Resources/Config/items.json",
-            "[{\"id\": 7, \"on\": 1, \"ids\": \"1,,2\", \"shorts\": \"3,4\", \"tags\": \"a,b\", \"map\": \"1,10|2,20|3\", \"names\": \"k,1|k,2|j,3,9\"}," +
+            "[{\"id\": 7, \"on\": 1, \"ids\": \"1,,2\", \"shorts\": \"3,4\", \"tags\": \"a,b\", \"map\": \"1,10|2,20|3\", \"names\": \"k,1|k,2|j,3,9\", \"speed\": 1.5, \"rate\": \"2.5\", \"steps\": \"0.5,1.25\"}," +
             " {\"id\": 8, \"on\": \"true\", \"ids\": \"\", \"shorts\": \"5\", \"tags\": \"\", \"map\": \"\", \"names\": \"\"}]");
         ItemConfig cfg = new ItemConfig();
         cfg.LoadConfig("Config/items");
@@ -216,6 +223,20 @@ public class ResCacheTests
         Dictionary<string, string> names = new Dictionary<string, string>();
         CConfig.ReadDictionaryKeyStringValueString(r0, "names", names);
         Assert.Equal(new Dictionary<string, string> { { "k", "2" }, { "j", "3" } }, names);
+
+        // On a device whose decimal separator is a comma, the file's dots still read as decimals.
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        try
+        {
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            Assert.Equal(1.5f, CConfig.ReadSingle(r0, "speed"));
+            Assert.Equal(2.5f, CConfig.ReadSingle(r0, "rate"));
+            Assert.Equal(new List<float> { 0.5f, 1.25f }, CConfig.ReadFloatList(r0, "steps"));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

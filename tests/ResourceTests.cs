@@ -141,14 +141,15 @@ public class ResourceTests
         string run = LuaHelp.AppRunPath();
         string bundle = "title: UILabel\n";
         WritePack(Application.dataPath + "/Raw/StreamingAssets.zupk",
-            "client_version.txt", "1.0.0",
+            "client_version.txt", "1.0.10",
             "file_list.txt", "Lua/Game/gamemgr.lua|" + Md5("hotfix = 'pack'"),
             "Lua/Game/gamemgr.lua", "hotfix = 'pack'",
             "AssetBundle/ui/testpanel.assetbundle", bundle);
         string web = Path.Combine(scratch, "web");
         string lua = "hotfix = 'web'";
         string list = "Lua/Game/gamemgr.lua|" + Md5(lua) + "\nAssetBundle/ui/testpanel.assetbundle|" + Md5(bundle) + "\nConfigs/new.json|" + Md5("{}") + "\n";
-        Put(web, "client_version.txt", "1.0.1");
+        // Newer by its minor part, though its parts have fewer digits.
+        Put(web, "client_version.txt", "1.1.0");
         Put(web, "file_list.txt", list);
         Put(web, "Lua/Game/gamemgr.lua", lua);
         Put(web, "Configs/new.json", "{}");
@@ -164,8 +165,8 @@ public class ResourceTests
             Assert.True(GameApp.IsInitOk);
             // Lua runs the hot-fixed script from the run folder.
             Assert.Equal("web", LuaMgr.Instance.GetLua().DoString("return hotfix")[0]);
-            Assert.Equal("1.0.1", File.ReadAllText(run + "client_version.txt"));
-            Assert.Equal("1.0.1", PackRes.cur_version);
+            Assert.Equal("1.1.0", File.ReadAllText(run + "client_version.txt"));
+            Assert.Equal("1.1.0", PackRes.cur_version);
             Assert.Equal(list, File.ReadAllText(run + "file_list.txt"));
             Assert.Equal("{}", File.ReadAllText(run + "Configs/new.json"));
             Assert.Equal(bundle, File.ReadAllText(run + "AssetBundle/ui/testpanel.assetbundle"));
@@ -211,7 +212,7 @@ public class ResourceTests
     }
 
     [Fact]
-    public void UnpackRefusesPathOutsideRunFolderAndFailedDownloadStopsStart()
+    public void UnpackRefusesPathOutsideRunFolderAndFailedDownloadStartsWithWhatIsThere()
     {
         string scratch = Phone();
         string run = LuaHelp.AppRunPath();
@@ -224,16 +225,17 @@ public class ResourceTests
         {
             GameDefine.WebUrl = server.Url;
             StartApp();
-            TestHost.FramesUntil(() => File.ReadAllText(LuaHelp.AppLogPath()).Contains("更新失败"));
-            TestHost.Frames(5);
+            TestHost.FramesUntil(() => PackRes.loadStep == RES_STEP.RES_STEP_COMPLETE);
 
             string log = File.ReadAllText(LuaHelp.AppLogPath());
             Assert.Contains("Error ExtraUPK Path:../outside.txt", log);
             Assert.False(File.Exists(Path.Combine(run, "../outside.txt")));
             // The files after the refused one are still written.
             Assert.Equal("hotfix = 'pack'", File.ReadAllText(run + "Lua/Game/gamemgr.lua"));
-            Assert.Equal(RES_STEP.RES_STEP_CHECKUPDATE, PackRes.loadStep);
-            Assert.False(GameApp.IsInitOk);
+            // The failed update is logged, and Lua starts on the unpacked files.
+            Assert.Contains("更新失败", log);
+            Assert.True(GameApp.IsInitOk);
+            Assert.Equal("pack", LuaMgr.Instance.GetLua().DoString("return hotfix")[0]);
         }
     }
 
@@ -296,6 +298,11 @@ public class ResourceTests
         TestHost.Frames(1);
         Assert.Equal(0.26f, slider.value, 3);
         Assert.Equal("外部资源加载中", stepText.text);
+        Assert.False(login.activeSelf);
+        // While Lua loads the bar stays short of full.
+        PackRes.loadStep = RES_STEP.RES_STEP_LOADLUA;
+        TestHost.Frames(100);
+        Assert.True(slider.value < 1f);
         Assert.False(login.activeSelf);
 
         PackRes.loadStep = RES_STEP.RES_STEP_COMPLETE;

@@ -136,6 +136,8 @@ public class TimerActionTests
         Assert.Equal(2, RunUntilDone(go));
         Assert.Equal(new Vector3(0, 0.5f, 0), go.transform.localPosition);
         Assert.Equal(new[] { "done@2" }, log);
+        // Below the x axis an angle points down: -45 mirrors 45.
+        Assert.Equal(new Vector3(1, -ActionFactory.Vector(45f).y, 0), ActionFactory.Vector(-45f));
     }
 
     [Fact]
@@ -160,6 +162,16 @@ public class TimerActionTests
         Assert.Equal(new Vector3(0.5f, 0.5f, 0), seq.transform.localPosition);
         Assert.Equal(new[] { "first@6", "second@8" }, log);
 
+        // A stack added while one plays follows what is left of it.
+        log.Clear();
+        GameObject more = new GameObject("more");
+        ActionManager.AddActionStack(more, ActionFactory.MoveAction(1f, 0f, 50f, 1, more, Mark("first")),
+            ActionFactory.MoveAction(1f, 90f, 50f, 1, more, Mark("second")));
+        Engine.Frame(Step);
+        ActionManager.AddActionStack(more, ActionFactory.MoveAction(1f, 180f, 50f, 1, more, Mark("third")));
+        Assert.Equal(5, RunUntilDone(more));
+        Assert.Equal(new[] { "first@10", "second@12", "third@14" }, log);
+
         // A list calls its handler once, when the last action stops.
         log.Clear();
         GameObject list = new GameObject("list");
@@ -167,7 +179,7 @@ public class TimerActionTests
             ActionFactory.ScaleAction(0.5f, new Vector3(2, 2, 2), 1, list, Mark("scale")),
             ActionFactory.MoveAction(1f, 0f, 100f, 1, list, Mark("move")) }, () => log.Add("all@" + Time.frameCount));
         Assert.Equal(4, RunUntilDone(list));
-        Assert.Equal(new[] { "scale@10", "move@12", "all@12" }, log);
+        Assert.Equal(new[] { "scale@16", "move@18", "all@18" }, log);
     }
 
     [Theory]
@@ -217,9 +229,13 @@ public class TimerActionTests
                 action = ActionFactory.ColorAction(0.5f, Color.black, 2, go, h);
                 ended = () => render.color == Color.white;
                 break;
-            case "sine":
+            case "sine": // waves about its local start under a raised parent
+                GameObject raised = new GameObject("raised");
+                raised.transform.position = new Vector3(0, 5, 0);
+                go.transform.parent = raised.transform;
+                go.transform.localPosition = Vector3.zero;
                 action = ActionFactory.SineAction(1f, go, 1f, 1f, 1, h);
-                ended = () => calls == 0;
+                ended = () => calls == 0 && Mathf.Abs(go.transform.localPosition.y) <= 1f;
                 break;
             case "swing": // 45 degrees out
                 action = ActionFactory.SwingAction(90f, 45f, 1, 1, go, h);
@@ -338,7 +354,7 @@ public class TimerActionTests
         col.onStayTrigger += (g, c) => got.Add("tstay " + c.name);
         col.onExitTrigger += (g, c) => got.Add("texit " + c.name);
         GameObject wall = new GameObject("wall");
-        LuaCollider rect = LuaCollider.GetRectangleCollider(wall, new Rect(2, 3, 0, 0), new Vector2(1, 0), "wall");
+        LuaCollider rect = LuaCollider.GetRectangleCollider(wall, new Rect(2, 3, 4, 5), new Vector2(1, 0), "wall");
         Collision2D hit = new Collision2D { collider = rect.boxCollider };
         foreach (string m in new[] { "OnBecameVisible", "OnBecameInvisible" })
         {
@@ -356,6 +372,7 @@ public class TimerActionTests
             "tenter wall", "tstay wall", "texit wall" }, got);
         Assert.True(rect.boxCollider.isTrigger);
         Assert.Equal(new Vector2(1, 0), rect.boxCollider.offset);
+        Assert.Equal(new Vector2(4, 5), rect.boxCollider.size);
         Assert.Equal(8, wall.layer);
     }
 }

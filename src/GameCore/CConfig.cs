@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Utils;
 
@@ -98,12 +99,14 @@ namespace GameCore
         }
 
         /// <summary>
-        /// float.Parse uses the current culture, so "1.5" depends on the decimal separator of the
-        /// running device.
+        /// Config files write "1.5" whatever the device's decimal separator: a JSON number is taken
+        /// as parsed, and text is read with the invariant culture.
         /// </summary>
         public static float ReadSingle(LitJson.JsonData data, string name)
         {
-            return float.Parse(data[name].ToString());
+            if (data[name].IsDouble)
+                return (float)(double)data[name];
+            return float.Parse(data[name].ToString(), CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -143,7 +146,7 @@ namespace GameCore
             List<float> list = new List<float>();
             for (int i = 0; i < strs.Length; ++i)
             {
-                list.Add(float.Parse(strs[i]));
+                list.Add(float.Parse(strs[i], CultureInfo.InvariantCulture));
             }
             return list;
         }

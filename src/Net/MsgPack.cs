@@ -85,6 +85,7 @@ namespace Net
 
             // The data is copied from offset 0, header included, and then reading begins just past
             // the header.
+            stream.Position = 0;
             stream.Write(d, pos, (int)msglen);
             stream.Flush();
 

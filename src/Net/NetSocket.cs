@@ -20,6 +20,8 @@ namespace Net
         private volatile Queue<MsgPack> msgqueue = new Queue<MsgPack>();
         //SocketErrorCount
         private int socketErrCount = 0;
+        // Bytes of a frame that a read ended in the middle of, kept at the start of buffer.
+        private int recvLeft = 0;
 
         public bool Connect(string host, short port)
         {
@@ -66,6 +68,7 @@ namespace Net
                 Utils.Output.Error("close socket error code:", ex.ErrorCode);
             }
             isstop = true;
+            recvLeft = 0;
             // Clearing the socket turns later send and receive calls into no-ops until Connect
             // runs again.
             socket = null;
@@ -110,21 +113,21 @@ namespace Net
             // and a successful receive or send resets the count.
             if (socket.Available > buffer.Length)
             {
+                Utils.Output.Error("socket available size:", socket.Available);
                 socketErrCount++;
                 if (socketErrCount > 3)
                 {
                     ShowDisconnect(-1);
                     Close();
                 }
-                Utils.Output.Error("socket available size:", socket.Available);
                 return;
             }
 
             int recvLen = 0;
             try
             {
-                Array.Clear(buffer, 0, buffer.Length);
-                recvLen = socket.Receive(buffer, socket.Available, SocketFlags.None);
+                Array.Clear(buffer, recvLeft, buffer.Length - recvLeft);
+                recvLen = socket.Receive(buffer, recvLeft, Math.Min(socket.Available, buffer.Length - recvLeft), SocketFlags.None);
                 // A zero-byte receive means the peer closed the connection.
                 if (recvLen == 0)
                 {
@@ -144,7 +147,8 @@ namespace Net
             if (recvLen <= 0) return;
 
             socketErrCount = 0;
-            long leftSize = recvLen;
+            long leftSize = recvLen + recvLeft;
+            recvLeft = 0;
             int offset = 0;
             while (leftSize >= NetEnv.MSG_HEAD_LEN)
             {
@@ -161,10 +165,16 @@ namespace Net
                 offset += 4;
                 // msgLen counts the header too. A bad length or id ends parsing, so later frames
                 // in this read are dropped, while frames already dispatched stay handled.
-                if (msgLen < NetEnv.MSG_HEAD_LEN || msgLen > NetEnv.MSG_RECV_LEN || msgLen > leftSize)
+                if (msgLen < NetEnv.MSG_HEAD_LEN || msgLen > NetEnv.MSG_RECV_LEN)
                 {
                     Utils.Output.Error("error recv msg len : " + msgLen);
                     return;
+                }
+                // The rest of this frame comes in a later read.
+                if (msgLen > leftSize)
+                {
+                    offset -= NetEnv.MSG_HEAD_LEN;
+                    break;
                 }
                 if (msgId < NetEnv.MSG_RECV_MINID || msgId > NetEnv.MSG_RECV_MAXID)
                 {
@@ -206,11 +216,13 @@ namespace Net
                     Utils.Output.Log("MSG COST HIGH : msgid:" + msg.msgid.ToString() + " ms:" + cost.TotalMilliseconds.ToString());
                 }
             }
-            // A trailing partial frame is only logged. Its bytes are lost because the buffer is
-            // cleared on the next read.
+            // A trailing partial frame moves to the start of the buffer, and the next read is
+            // appended to it.
             if (leftSize != 0)
             {
                 Utils.Output.Error("error recv msg leftsize:", leftSize);
+                Array.Copy(buffer, offset, buffer, 0, leftSize);
+                recvLeft = (int)leftSize;
             }
         }
 

@@ -13,7 +13,7 @@ namespace Utils
         public static T LoadPrefab<T>(string path, bool instance = false) where T : Object
         {
             T back = ResMgr.Instance.LoadRes<T>(path);
-            if (instance)
+            if (instance && back != null)
             {
                 return Object.Instantiate(back);
             }
@@ -23,7 +23,7 @@ namespace Utils
         public static GameObject LoadPrefab(string path, bool instance=true)
         {
             GameObject back = ResMgr.Instance.LoadRes<GameObject>(path);
-            if (instance)
+            if (instance && back != null)
             {
                 return Object.Instantiate(back);
             }
@@ -33,7 +33,7 @@ namespace Utils
         public static Object LoadObject(string path, bool instance = true)
         {
             Object back = ResMgr.Instance.LoadRes<Object>(path);
-            if (instance)
+            if (instance && back != null)
             {
                 return Object.Instantiate(back);
             }

@@ -68,7 +68,7 @@ namespace Utils
         public T AssetBundleLoad<T>(string path) where T : Object
         {
             AssetBundle bundle = AssetBundle.LoadFromFile(path);
-            T back = bundle.LoadAsset<T>(path);
+            T back = bundle.LoadAsset<T>(Path.GetFileNameWithoutExtension(path));
             bundle.Unload(false);
             return back;
         }
@@ -77,14 +77,19 @@ namespace Utils
         {
             AssetBundle bundle = AssetBundle.LoadFromFile(path);
             string mapkey = Path.GetFileNameWithoutExtension(path);
+            if (bundle == null)
+            {
+                Output.Error("Error InitAssetBundle:", path);
+                return;
+            }
             Object obj = bundle.LoadAsset(mapkey);
-            if (obj.GetType() == typeof(GameObject))
+            if (obj != null && obj.GetType() == typeof(GameObject))
             {
                 assetDict[mapkey] = obj;
             }
             else
             {
-                Output.Error("Error InitAssetBundle:", path, mapkey, obj.GetType());
+                Output.Error("Error InitAssetBundle:", path, mapkey, obj == null ? null : obj.GetType());
             }
             bundle.Unload(false);
         }

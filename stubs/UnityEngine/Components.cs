@@ -43,7 +43,7 @@ namespace UnityEngine
         public bool isTrigger;
     }
 
-    public class Collider2D : Behaviour
+    public abstract class Collider2D : Behaviour
     {
         public bool isTrigger;
         public Vector2 offset;

@@ -279,6 +279,12 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            // As in Unity, an abstract type such as Collider2D is refused.
+            if (type.IsAbstract)
+            {
+                Debug.LogError("Cannot add component of type " + type.Name + " because it is abstract.");
+                return null;
+            }
             Component c = (Component)Activator.CreateInstance(type, true);
             AttachComponent(c);
             if (activeInHierarchy)

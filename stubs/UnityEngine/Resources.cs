@@ -236,7 +236,7 @@ namespace UnityEngine
         public Object LoadAsset(string name, Type type)
         {
             string own = Path.GetFileNameWithoutExtension(file);
-            if (!string.Equals(Path.GetFileNameWithoutExtension(name), own, StringComparison.OrdinalIgnoreCase))
+            if (!string.Equals(name, own, StringComparison.OrdinalIgnoreCase))
             {
                 return null;
             }

@@ -321,11 +321,13 @@ namespace UnityEngine
     /// <summary>
     /// The SDKs' Java side is not here: every call answers its type's default (false, null, 0).
     /// </summary>
-    public class AndroidJavaObject
+    public class AndroidJavaObject : System.IDisposable
     {
         public AndroidJavaObject(string className, params object[] args)
         {
         }
+
+        public void Dispose() { }
 
         public void CallStatic(string methodName, params object[] args) { }
         public T CallStatic<T>(string methodName, params object[] args) { return default(T); }

@@ -5,6 +5,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    public enum Space
+    {
+        World,
+        Self,
+    }
+
     public class Transform : Component, IEnumerable
     {
         Transform parentTrans;
@@ -70,6 +76,12 @@ namespace UnityEngine
         public void Translate(Vector3 translation)
         {
             localPosition += translation;
+        }
+
+        // Without rotation maths, a world-space step is the same as a local one.
+        public void Translate(Vector3 translation, Space relativeTo)
+        {
+            Translate(translation);
         }
 
         public Matrix4x4 worldToLocalMatrix
