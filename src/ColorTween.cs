@@ -17,8 +17,8 @@ public class ColorTween : SceneAction
 
     public override void PlayAction()
     {
-        // mc is the seconds for one fade.
-        progress += Time.deltaTime / mc;
+        // speed is the seconds for one fade.
+        progress += Time.deltaTime / speed;
 
         render.color = Color.Lerp(baseColor, endcolor, progress);
 

@@ -18,13 +18,13 @@ public class HurtTween : SceneAction
     }
 
     /// <summary>
-    /// Swaps the renderer's material with the held one every mc seconds, so the sprite flashes. An
-    /// odd loopCount ends on the hurt material and an even one on the original.
+    /// Swaps the renderer's material with the held one every speed seconds, so the sprite flashes.
+    /// An odd loopCount ends on the hurt material and an even one on the original.
     /// </summary>
     public override void PlayAction()
     {
         delayTime += Time.deltaTime;
-        if (delayTime > mc)
+        if (delayTime > speed)
         {
             loopCount--;
             baseMaterial = render.material;

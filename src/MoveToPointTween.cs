@@ -24,7 +24,7 @@ public class MoveToPointTween : SceneAction
         }
         if (moving)
         {
-            target.transform.Translate((targetPoint - target.transform.position).normalized * mc * Time.deltaTime, Space.World);
+            target.transform.Translate((targetPoint - target.transform.position).normalized * speed * Time.deltaTime, Space.World);
         }
 
         if (complete)

@@ -27,7 +27,7 @@ public class MoveTween : SceneAction
             this.startPoint = target.transform.localPosition;
             setStart = false;
         }
-        target.transform.Translate(direction * mc * Time.deltaTime);
+        target.transform.Translate(direction * speed * Time.deltaTime);
 
 
         if (range != 0 && Vector3.Distance(startPoint, target.transform.localPosition) >= range)

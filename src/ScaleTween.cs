@@ -24,13 +24,13 @@ public class ScaleTween:SceneAction
 
     public override void PlayAction()
     {
-        progress += Time.deltaTime / mc;
+        progress += Time.deltaTime / speed;
 
         Vector3 temp = Vector3.Lerp(baseScale, endScale, progress);
 
         target.transform.localScale = temp;
 
-        // mc is the seconds per leg. Later loops swap ends and keep the overshoot, so the timing
+        // speed is the seconds per leg. Later loops swap ends and keep the overshoot, so the timing
         // does not drift. A loopCount of 0 or less never stops.
         if (progress >= 1f)
         {

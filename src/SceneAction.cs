@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Base class for per-frame effects. Subclasses set stop when done. mc holds the speed argument,
-/// and some subclasses use it as seconds per leg.
+/// Base class for per-frame effects. Subclasses set stop when done. Some subclasses use speed as
+/// seconds per leg.
 /// </summary>
 public abstract class SceneAction:ISceneAction
 {
@@ -12,13 +12,13 @@ public abstract class SceneAction:ISceneAction
 
     protected ActionHandler handler;
 
-    protected float mc;
+    protected float speed;
 
 
     public abstract void PlayAction();
     public SceneAction(float speed,GameObject go,ActionHandler handler)
     {
-        this.mc = speed;
+        this.speed = speed;
         this.target = go;
         this.handler = handler;
     }
@@ -51,7 +51,7 @@ public abstract class SceneAction:ISceneAction
     }
     public float Speed
     {
-        get { return mc; }
-        set { mc = value; }
+        get { return speed; }
+        set { speed = value; }
     }
 }

@@ -17,8 +17,8 @@ public class ShakeTween : SceneAction
     }
     public override void PlayAction()
     {
-        // mc is the radius of the random offset.
-        target.transform.localPosition = originalPos + UnityEngine.Random.insideUnitSphere * mc;
+        // speed is the radius of the random offset.
+        target.transform.localPosition = originalPos + UnityEngine.Random.insideUnitSphere * speed;
         time -= Time.deltaTime;
         if (time <= 0)
         {

@@ -29,13 +29,13 @@ public class SineTween : SceneAction
             count -= 360f;
         }
         //调节频率
-        var tempAngle = 0.017444445f * mc;
+        var tempAngle = 0.017444445f * speed;
         
         posY = Mathf.Sin(tempAngle * count) * amplitude;//振幅调节
         tempAngle *= Time.deltaTime * 50f;
         // A larger palstance advances the wave more slowly. A palstance of 0 makes count infinite.
         count += 1f / palstance * Time.deltaTime * 50f;
-        // x drifts by a step scaled by mc and direction. y is set to basePosY plus the wave, not
+        // x drifts by a step scaled by speed and direction. y is set to basePosY plus the wave, not
         // added to the previous y. z is always forced to 0.
         target.transform.localPosition = new Vector3(target.transform.localPosition.x + tempAngle * direction, posY + basePosY, 0);
     }

@@ -2,7 +2,6 @@ using UnityEngine;
 
 public class SwingTween : SceneAction
 {
-    float speed;
     float range;
     int direction;
     Vector3 startAngle;
@@ -18,7 +17,6 @@ public class SwingTween : SceneAction
         this.direction = direction;
         this.loopCount = loopCount;
 
-        this.speed = speed;
         this.range = range;
     }
 

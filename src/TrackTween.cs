@@ -45,7 +45,7 @@ public class TrackTween : SceneAction
         {
             direction = (track.transform.position + trackPoint) - point.transform.position;
             distance = Mathf.Abs(Vector3.Distance(track.transform.position + trackPoint, point.transform.position));
-            target.transform.Translate(mc * Time.deltaTime * direction / distance, Space.World);
+            target.transform.Translate(speed * Time.deltaTime * direction / distance, Space.World);
 
             // With needStop false, the action keeps following until track is destroyed.
             if (distance <= 0.2f && needStop)
