@@ -30,7 +30,7 @@ public class GameApp : MonoBehaviour
         }
         packres = gameObject.AddComponent<PackRes>();
         
-        test();
+        LogRunInfo();
         
         // Instance is set before the managers below start, so their Init can already reach the app
         // object.
@@ -141,7 +141,7 @@ public class GameApp : MonoBehaviour
     }
 	
 
-    private void test(){
+    private void LogRunInfo(){
         Output.Log("DebugMode:", GameDefine.DebugMode);
         Output.Log("Platform:", Application.platform);
         Output.Log("AppRunPath:", LuaHelp.AppRunPath());

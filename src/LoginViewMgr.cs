@@ -35,8 +35,8 @@ public class LoginViewMgr : MonoBehaviour
             // account.
             if (GameDefine.PlatformValue == Platform.Haima)
             {
-                Transform passwordTrans = LoginPrefab.transform.FindChild("zhanghao");
-                passwordTrans.gameObject.SetActive(false);
+                Transform accountTrans = LoginPrefab.transform.FindChild("zhanghao");
+                accountTrans.gameObject.SetActive(false);
 
                 if (LoginViewMgr.SdkObj == null)
                 {
@@ -67,8 +67,8 @@ public class LoginViewMgr : MonoBehaviour
             }
             else if (GameDefine.PlatformValue == Platform.Joy)
             {
-                Transform passwordTrans = LoginPrefab.transform.FindChild("zhanghao");
-                passwordTrans.gameObject.SetActive(false);
+                Transform accountTrans = LoginPrefab.transform.FindChild("zhanghao");
+                accountTrans.gameObject.SetActive(false);
 
                 if (LoginViewMgr.SdkObj == null)
                 {
@@ -94,8 +94,8 @@ public class LoginViewMgr : MonoBehaviour
             }
             else if (GameDefine.PlatformValue == Platform.Mi)
             {
-                Transform passwordTrans = LoginPrefab.transform.FindChild("zhanghao");
-                passwordTrans.gameObject.SetActive(false);
+                Transform accountTrans = LoginPrefab.transform.FindChild("zhanghao");
+                accountTrans.gameObject.SetActive(false);
 
                 if (LoginViewMgr.SdkObj == null)
                 {
@@ -182,8 +182,8 @@ public class LoginViewMgr : MonoBehaviour
             // Any Lua-side connection is closed before connecting to the login server.
             LuaReg.LuaNetClose();
 
-            bool x = Net.NetMgr.Instance.NetConnect(GameDefine.LoginIP, (short)GameDefine.LoginPort);
-            if (x == true)
+            bool connectRet = Net.NetMgr.Instance.NetConnect(GameDefine.LoginIP, (short)GameDefine.LoginPort);
+            if (connectRet)
             {
                 ShowWait();
 

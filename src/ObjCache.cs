@@ -73,11 +73,11 @@ public class ObjCache
                     {
                         foreach (object obj in kvp.Value)
                         {
-                            GameObject event1 = obj as GameObject;
-                            AudioSource audio = event1.GetComponent<AudioSource>();
+                            GameObject cached = obj as GameObject;
+                            AudioSource audio = cached.GetComponent<AudioSource>();
                             if (!audio.isPlaying)
                             {
-                                event1.SetActive(false);
+                                cached.SetActive(false);
                             }
                         }
                     }
@@ -107,21 +107,21 @@ public class ObjCache
         {
             AudioTimeId = Timer.Instance.AddTimer(0.1f, 0, 0, hideSilent);
         }
-        bool flag = false;
+        bool hasList = false;
         // This reuses the first hidden object for the path. A new clone is made only when all of
         // them are active.
         if (childPool.Count > 0 && childPool.ContainsKey(path))
         {
-            flag = true;
+            hasList = true;
             List<object> tempList = childPool[path];
             foreach (object obj in tempList)
             {
-                GameObject event1 = obj as GameObject;
-                if (!event1.activeSelf)
+                GameObject cached = obj as GameObject;
+                if (!cached.activeSelf)
                 {
-                    event1.SetActive(true);
-                    event1.GetComponent<AudioSource>().volume = volume;
-                    return event1;
+                    cached.SetActive(true);
+                    cached.GetComponent<AudioSource>().volume = volume;
+                    return cached;
                 }
             }
         }
@@ -143,7 +143,7 @@ public class ObjCache
             newClone.GetComponent<AudioSource>().volume = volume;
         }
 
-        if (flag)
+        if (hasList)
         {
             List<object> tempList = childPool[path];
             tempList.Add(newClone);
@@ -168,17 +168,17 @@ public class ObjCache
             {
                 foreach (object obj in kvp.Value)
                 {
-                    GameObject event1 = obj as GameObject;
-                    event1.SetActive(false);
+                    GameObject cached = obj as GameObject;
+                    cached.SetActive(false);
                 }
             }
 
             if (childPool.ContainsKey(path))
             {
                 List<object> tempList = childPool[path];
-                GameObject event1 = tempList[0] as GameObject;
-                event1.SetActive(true);
-                return event1;
+                GameObject cached = tempList[0] as GameObject;
+                cached.SetActive(true);
+                return cached;
             }
         }
 
@@ -211,8 +211,8 @@ public class ObjCache
             {
                 foreach (object obj in kvp.Value)
                 {
-                    GameObject g_cloneObj = obj as GameObject;
-                    GameObject.Destroy(g_cloneObj);
+                    GameObject clone = obj as GameObject;
+                    GameObject.Destroy(clone);
                 }
             }
         }

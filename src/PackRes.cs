@@ -197,13 +197,13 @@ public class PackRes : MonoBehaviour
     public int VerionStr2Int(string version)
     {
         // Each part takes three digits, so 1.10.0 (1010000) is above 1.9.0 (1009000).
-        string[] hao = version.Split('.');
-        int hint = 0;
-        for (int i = 0; i < hao.Length; i++)
+        string[] parts = version.Split('.');
+        int number = 0;
+        for (int i = 0; i < parts.Length; i++)
         {
-            hint = hint * 1000 + int.Parse(hao[i]);
+            number = number * 1000 + int.Parse(parts[i]);
         }
-        return hint;
+        return number;
     }
 
     // check and update

@@ -71,9 +71,9 @@ namespace Net
 		public void MsgEncrypt() {
 			// Swaps the 16-bit halves of the length and the bytes of the id, then adds them; for
 			// example, msglen 0x00000020 gives 0x00200000 and msgid 0x2775 gives 0x7527.
-			uint kv_m = msglen >> 16 | msglen << 16;
-            int kv_i = (ushort)(msgid >> 8 | msgid << 8);
-            arg1 = (int)(kv_m + kv_i);
+			uint swappedLen = msglen >> 16 | msglen << 16;
+            int swappedId = (ushort)(msgid >> 8 | msgid << 8);
+            arg1 = (int)(swappedLen + swappedId);
 		}
 
         public void Stream2Msg(byte[] d, int pos, uint len, ushort id)
