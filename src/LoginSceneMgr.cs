@@ -18,7 +18,7 @@ public class LoginSceneMgr : MonoBehaviour
     {
         // Builds the progress UI from a Resources prefab; the child names below must match that
         // prefab or FindChild returns null and the next access throws.
-        sliderObj = Instantiate(Resources.Load<GameObject>("UI/Login/LoginScene")) as GameObject;
+        sliderObj = Instantiate(Resources.Load<GameObject>("UI/Login/LoginScene"));
         slider = sliderObj.transform.FindChild("jindutiao").FindChild("jindu").GetComponent<UISlider>();
         progressTypeTxt = sliderObj.transform.FindChild("progressmsg").GetComponent<UILabel>();
         progressValueTxt = sliderObj.transform.FindChild("progressmsg").FindChild("jindu").GetComponent<UILabel>();

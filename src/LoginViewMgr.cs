@@ -171,8 +171,7 @@ public class LoginViewMgr : MonoBehaviour
         int sec = (int)Math.Floor(DateTime.UtcNow.Subtract(DateTime.Parse("1970-1-1")).TotalMilliseconds / 1000);
         int rand = UnityEngine.Random.Range(10, 99);
 
-        string account = sec.ToString("X") + rand.ToString("X");
-        return account;
+        return sec.ToString("X") + rand.ToString("X");
     }
 
     private void OnRegisterClick(GameObject go)

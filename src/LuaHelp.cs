@@ -101,7 +101,7 @@ public class LuaHelp
         if (sMgr != null)
         {
             // Returns null before Lua is initialised, so callers must handle a null result.
-            return LuaMgr.Instance.GetLua().CallLuaFunction(funcName, args);
+            return sMgr.CallLuaFunction(funcName, args);
         }
         return null;
     }
@@ -110,7 +110,7 @@ public class LuaHelp
         LuaScriptMgr sMgr = LuaMgr.Instance.GetLua();
         if (sMgr != null)
         {
-            return LuaMgr.Instance.GetLua().GetLuaCacheFunction(funcName);
+            return sMgr.GetLuaCacheFunction(funcName);
         }
         return null;
     }
@@ -167,10 +167,8 @@ public class LuaHelp
 
     public static DateTime Int2DateTime(int d)//通过解析unix时间戳来获得可识别的时间
     {
-        DateTime dt = DateTime.MinValue;
         DateTime dtStart = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
         // Inverse of DateTime2Int: returns the local time for d Unix seconds.
-        dt = dtStart.AddSeconds(d);
-        return dt;
+        return dtStart.AddSeconds(d);
     }
 }

@@ -45,8 +45,7 @@ public class LuaReg {
 			Utils.Output.Error("load json config file fail! path: ", fpath);
 			return null;
 		}			
-		string filestr = File.ReadAllText(fpath);
-		return filestr;
+		return File.ReadAllText(fpath);
 	}
 
 	public static void LuaSendMsg(MsgPack msg) {
@@ -189,8 +188,7 @@ public class LuaReg {
 	/// 实例化对象
 	/// </summary>
 	public static GameObject InstantiatePrefab(GameObject obj) {
-		GameObject go = GameObject.Instantiate(obj) as GameObject;
-		return go;
+		return GameObject.Instantiate(obj);
 	}
 	
 	/// <summary>
@@ -218,8 +216,7 @@ public class LuaReg {
 	
 	public static GameObject FindUIRoot() {
 		// Throws if no UIRoot exists in the scene, because .gameObject is read on a null result.
-		GameObject obj = GameObject.FindObjectOfType<UIRoot>().gameObject;
-		return obj;
+		return GameObject.FindObjectOfType<UIRoot>().gameObject;
 	}
 	
 	/// <summary>

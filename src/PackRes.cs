@@ -482,7 +482,6 @@ public class PackRes : MonoBehaviour
         yield return 0;
 
         // unpack to run path
-        string resPath = LuaHelp.AppResPath();
         string runPath = LuaHelp.AppRunPath();
         File.Delete(runPath + "/StreamingAssets.zupk");
         File.Delete(runPath + "/StreamingAssets.upk");
@@ -653,7 +652,6 @@ public class PackRes : MonoBehaviour
         List<string> filesList = GetDirFiles(runPath + "AssetBundle/");
         foreach (string updatepath in filesList)
         {
-            string ShortPath = updatepath.Replace(updatepath, string.Empty);
             Output.Error(" LoadAssetBundle file:", updatepath);
             Utils.ResMgr.Instance.InitAssetBundle(updatepath);
         }

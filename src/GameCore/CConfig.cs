@@ -118,7 +118,7 @@ namespace GameCore
             List<int> list = new List<int>();
             for (int i = 0; i < strs.Length; ++i)
             {
-                if (strs[i].ToString() == string.Empty)
+                if (strs[i] == string.Empty)
                     continue;
                 list.Add(int.Parse(strs[i]));
             }

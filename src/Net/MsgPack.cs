@@ -256,8 +256,7 @@ namespace Net
 		/// var array = new ArrayList(){ "a", "bb", "ccc"};
 		/// </summary>
 		public void PushArray(ArrayList list) {
-			var array = list.ToArray();
-			PushList(array);
+			PushList(list.ToArray());
 		}
 
 		private bool WriteObject(object obj) {
@@ -299,8 +298,7 @@ namespace Net
 				writer.Write((Double)obj);
 			}
 			else if (type == typeof(String)) {			
-				var s = (String)obj;
-				PushString(s);
+				PushString((String)obj);
 			}
 			// 列表
 			else if (type == typeof(bool[])) {
