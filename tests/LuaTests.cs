@@ -7,8 +7,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 6: the Lua script API (job 8), Lua-driven components (job 9) and audio (job 14), run from
-/// a test's own Lua chunk through the client's LuaScriptMgr.
+/// The Lua script API, Lua-driven components and audio, run from a test's own Lua chunk through
+/// the client's LuaScriptMgr.
 /// </summary>
 public class LuaTests
 {

@@ -8,7 +8,7 @@ using Utils;
 using Xunit;
 
 /// <summary>
-/// Jobs 13, 15, 16 and 17: resources and caches, config tables, the object pool, the helpers.
+/// Resources and caches, config tables, the object pool, the helpers.
 /// ResMgr and CreatSceneEffect are singletons, so each test uses its own paths and names.
 /// </summary>
 public class ResCacheTests

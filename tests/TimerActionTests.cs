@@ -6,7 +6,7 @@ using Utils;
 using Xunit;
 
 /// <summary>
-/// Issue 7: timers (job 10), scene actions (job 11), event listeners and colliders (job 12).
+/// Timers, scene actions, event listeners and colliders.
 /// Frames are 0.25 s, so every time sum is exact.
 /// </summary>
 public class TimerActionTests
